@@ -731,9 +731,10 @@ public class ClassBank
  try
  {
  string cod = Conio.GetCmdItem2("Hash");
- str = Conio.GetCmdItem2("Sha");  //256
+ if(cod == "") return(n);
+ if((str = Conio.GetCmdItem2("Sha")) == "") return(n);  //256
  sha = Conio.atoi(str);
- str = Conio.GetCmdItem2("Base");  //64
+ if((str = Conio.GetCmdItem2("Base")) == "") return(n);  //64
  bas = Conio.atoi(str);
  
  if(BD1.SaveFileW1(BD1.NameRet(), HashCode1(cod, sha, bas)) == 1) n = 1;

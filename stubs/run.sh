@@ -1,0 +1,6 @@
+#!/usr/bin/env bash
+# Starts EnviaWS.exe from the current (working) folder as the ERP does, through stubs/Host:
+#   stubs/run.sh 1.04880 Hashabc Sha256 Base64
+here=$(cd "$(dirname "$0")" && pwd)
+export MONO_IOMAP=all LANG=pt_BR.ISO-8859-1
+exec xvfb-run -a mono "$here/Host/bin/Debug/net48/Host.exe" "$here/../001_Classes/bin/Debug/net48/EnviaWS.exe" "$@"

@@ -1,0 +1,64 @@
+// Shared test helper: a temporary working folder with its own certificate store, in which EnviaWS.exe is
+// started through stubs/run.sh (the launcher that stands in for the ERP), as the calling program does.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+
+public class Run : IDisposable
+{
+ public static readonly string Top = FindTop(AppDomain.CurrentDomain.BaseDirectory);
+ public static readonly Encoding Ansi = Encoding.GetEncoding(28591);
+ static readonly object Lock = new object();
+ static string certs;
+
+ public readonly string Dir = Path.Combine(Path.GetTempPath(), "ews" + Guid.NewGuid().ToString("N"));
+ public string Env = "";
+
+ public Run(bool cert = true)
+ {
+  Directory.CreateDirectory(Path.Combine(Dir, cert ? "cfg" : "cfg/.mono/certs/MY"));
+  if (cert) Sh("cp -r " + Certs() + "/.mono " + Dir + "/cfg/");
+ }
+
+ static string FindTop(string d)
+ {
+  while (!File.Exists(Path.Combine(d, "stubs/run.sh"))) d = Path.GetDirectoryName(d.TrimEnd('/'));
+  return d;
+ }
+
+ static string Certs()
+ {
+  lock (Lock)
+  {
+   if (certs == null) { certs = Path.Combine(Path.GetTempPath(), "ewscert" + Guid.NewGuid().ToString("N")); Sh(Top + "/stubs/cert.sh " + certs); }
+   return certs;
+  }
+ }
+
+ public static string Sh(string cmd, string dir = null)
+ {
+  var p = Process.Start(new ProcessStartInfo("bash", "-c \"" + cmd.Replace("\"", "\\\"") + "\"") { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = dir ?? "/" });
+  string o = p.StandardOutput.ReadToEnd();
+  p.WaitForExit();
+  return o;
+ }
+
+ // Runs one action: items as the ERP writes them ("1.04880", "Hashabc", ...); returns the exit code
+ public int Go(params string[] items)
+ {
+  var si = new ProcessStartInfo("bash", Top + "/stubs/run.sh '" + string.Join("' '", items) + "'") { UseShellExecute = false, WorkingDirectory = Dir };
+  si.EnvironmentVariables["XDG_CONFIG_HOME"] = Dir + "/cfg";
+  foreach (var kv in Env.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) si.EnvironmentVariables[kv.Split('=')[0]] = kv.Substring(kv.IndexOf('=') + 1);
+  var p = Process.Start(si);
+  p.WaitForExit();
+  return p.ExitCode;
+ }
+
+ public string P(string name) => Path.Combine(Dir, name);
+ public string Read(string name) => File.Exists(P(name)) ? File.ReadAllText(P(name), Ansi) : "";
+ public string E(int n) => Read("E0" + n + Environment.MachineName + ".tmp");
+ public void Write(string name, string text) { Directory.CreateDirectory(Path.GetDirectoryName(P(name))); File.WriteAllText(P(name), text, Ansi); }
+
+ public void Dispose() { try { Directory.Delete(Dir, true); } catch { } }
+}
