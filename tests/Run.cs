@@ -55,6 +55,25 @@ public class Run : IDisposable
   return p.ExitCode;
  }
 
+ public static int FreePort()
+ {
+  var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+  l.Start(); int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port; l.Stop();
+  return port;
+ }
+
+ // Starts a server (a shell command run with exec) and waits until it takes connections on the port
+ public static Process Serve(string cmd, int port)
+ {
+  var p = Process.Start(new ProcessStartInfo("bash", "-c \"exec " + cmd + "\"") { UseShellExecute = false, RedirectStandardError = true });
+  for (int i = 0; i < 200; i++)
+  {
+   try { new System.Net.Sockets.TcpClient("127.0.0.1", port).Close(); return p; }
+   catch { System.Threading.Thread.Sleep(100); }
+  }
+  throw new Exception("server did not start: " + cmd);
+ }
+
  public string P(string name) => Path.Combine(Dir, name);
  public string Read(string name) => File.Exists(P(name)) ? File.ReadAllText(P(name), Ansi) : "";
  public string E(int n) => Read("E0" + n + Environment.MachineName + ".tmp");
