@@ -14,6 +14,7 @@ public class Run : IDisposable
 
  public readonly string Dir = Path.Combine(Path.GetTempPath(), "ews" + Guid.NewGuid().ToString("N"));
  public string Env = "";
+ Process ws;
 
  public Run(bool cert = true)
  {
@@ -74,10 +75,19 @@ public class Run : IDisposable
   throw new Exception("server did not start: " + cmd);
  }
 
+ // Starts the web-service stand-in on a free port, with stubs/D13.DEN pointed at it in the working folder
+ public int Ws()
+ {
+  int port = FreePort();
+  File.WriteAllText(P("D13.DEN"), File.ReadAllText(Top + "/stubs/D13.DEN").Replace(":8090/", ":" + port + "/"));
+  ws = Serve("mono " + Top + "/stubs/WebServices/bin/Debug/net48/WebServices.exe " + port + " " + P("area"), port);
+  return port;
+ }
+
  public string P(string name) => Path.Combine(Dir, name);
  public string Read(string name) => File.Exists(P(name)) ? File.ReadAllText(P(name), Ansi) : "";
  public string E(int n) => Read("E0" + n + Environment.MachineName + ".tmp");
  public void Write(string name, string text) { Directory.CreateDirectory(Path.GetDirectoryName(P(name))); File.WriteAllText(P(name), text, Ansi); }
 
- public void Dispose() { try { Directory.Delete(Dir, true); } catch { } }
+ public void Dispose() { if (ws != null) ws.Kill(); try { Directory.Delete(Dir, true); } catch { } }
 }
