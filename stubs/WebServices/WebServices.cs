@@ -111,12 +111,12 @@ class WebServices
  static string Ret(string tag, string ns, string ver, string body) => "<" + tag + " xmlns=\"" + ns + "\" versao=\"" + ver + "\">" + body + "</" + tag + ">";
  static string Stat(string tpAmb, string cStat, string xMotivo) => E("tpAmb", tpAmb) + E("verAplic", "STUB-1.00") + E("cStat", cStat) + E("xMotivo", xMotivo);
 
- // Each Signature in the document (or in the element, signed on its own) checks, and there are at least min of them
- static bool Signed(XmlNode n, int min)
+ // Each Signature in the document (or in the element, signed on its own) checks, uses alg, and there are at least min
+ static bool Signed(XmlNode n, int min, string alg = "")
  {
   var d = n as XmlDocument ?? Load(n.OuterXml);
   var sigs = All(d, "Signature").ToList();
-  return sigs.Count >= min && sigs.All(s => { var x = new SignedXml(d); x.LoadXml(s); return x.CheckSignature(); });
+  return sigs.Count >= min && sigs.All(s => s.InnerXml.Contains(alg)) && sigs.All(s => { var x = new SignedXml(d); x.LoadXml(s); return x.CheckSignature(); });
  }
 
  // ---------------------------------------------------------------- NF-e / NFC-e
@@ -263,7 +263,7 @@ class WebServices
   var p = sped[prot];
   return H + "<ideEmpregador>" + Echo(Find(p, "ideEmpregador"), "tpInsc", "nrInsc") + "</ideEmpregador><status>" + E("cdResposta", "201") +
          E("descResposta", "Lote processado com sucesso.") + "</status><retornoEventos>" +
-         string.Concat(All(p, "evento").Select(v => "<evento Id=\"" + v.GetAttribute("Id") + "\">" + (Signed(Find(v, "eSocial"), 1)
+         string.Concat(All(p, "evento").Select(v => "<evento Id=\"" + v.GetAttribute("Id") + "\">" + (Signed(Find(v, "eSocial"), 1, "rsa-sha256")
           ? "<processamento>" + E("cdResposta", "201") + E("descResposta", "Sucesso.") + "</processamento><recibo>" + E("nrRecibo", "1.1." + Num()) + "</recibo>"
           : "<processamento>" + E("cdResposta", "401") + E("descResposta", "Evento não processado.") + "<ocorrencias><ocorrencia>" + E("codigo", "142") +
             E("descricao", "Assinatura do evento ausente ou inválida.") + "</ocorrencia></ocorrencias></processamento>") + "</evento>")) +
@@ -277,7 +277,7 @@ class WebServices
   sped[prot] = p;
   return "<Reinf xmlns=\"http://www.reinf.esocial.gov.br/schemas/retornoLoteEventos/v1_05_01\"><retornoLoteEventos><ideContribuinte>" + Echo(ide, "tpInsc", "nrInsc") +
          "</ideContribuinte><status>" + E("cdStatus", "0") + E("descRetorno", "Lote recebido com sucesso.") + "</status><retornoEventos>" +
-         string.Concat(All(p, "evento").Select(v => "<evento id=\"" + v.GetAttribute("id") + "\"><Reinf><evtTotal><ideRecRetorno><ideStatus>" + (Signed(Find(v, "Reinf"), 1)
+         string.Concat(All(p, "evento").Select(v => "<evento id=\"" + v.GetAttribute("id") + "\"><Reinf><evtTotal><ideRecRetorno><ideStatus>" + (Signed(Find(v, "Reinf"), 1, "rsa-sha256")
           ? E("cdRetorno", "0") + E("descRetorno", "SUCESSO") + "</ideStatus></ideRecRetorno><infoRecEv>" + E("nrProtEntr", prot) + E("dhProcess", Now()) +
             "</infoRecEv><infoTotal>" + E("nrRecArqBase", "1-" + Num()) + "</infoTotal>"
           : E("cdRetorno", "1") + E("descRetorno", "ERRO") + "<regOcorrs>" + E("tpOcorr", "1") + E("codResp", "MS0010") + E("dscResp", "Assinatura do evento ausente ou inválida.") +
