@@ -14,7 +14,7 @@ public class Run : IDisposable
 
  public readonly string Dir = Path.Combine(Path.GetTempPath(), "ews" + Guid.NewGuid().ToString("N"));
  public string Env = "";
- Process ws;
+ readonly System.Collections.Generic.List<Process> servers = new System.Collections.Generic.List<Process>();
 
  public Run(bool cert = true)
  {
@@ -63,13 +63,14 @@ public class Run : IDisposable
   return port;
  }
 
- // Starts a server (a shell command run with exec) and waits until it takes connections on the port
- public static Process Serve(string cmd, int port)
+ // Starts a server (a shell command run with exec), stopped with this Run, and waits until it takes connections on the port
+ public void Serve(string cmd, int port)
  {
   var p = Process.Start(new ProcessStartInfo("bash", "-c \"exec " + cmd + "\"") { UseShellExecute = false, RedirectStandardError = true });
+  servers.Add(p);
   for (int i = 0; i < 200; i++)
   {
-   try { new System.Net.Sockets.TcpClient("127.0.0.1", port).Close(); return p; }
+   try { new System.Net.Sockets.TcpClient("127.0.0.1", port).Close(); return; }
    catch { System.Threading.Thread.Sleep(100); }
   }
   throw new Exception("server did not start: " + cmd);
@@ -80,8 +81,16 @@ public class Run : IDisposable
  {
   int port = FreePort();
   File.WriteAllText(P("D13.DEN"), File.ReadAllText(Top + "/stubs/D13.DEN").Replace(":8090/", ":" + port + "/"));
-  ws = Serve("mono " + Top + "/stubs/WebServices/bin/Debug/net48/WebServices.exe " + port + " " + P("area"), port);
+  Serve("mono " + Top + "/stubs/WebServices/bin/Debug/net48/WebServices.exe " + port + " " + P("area"), port);
   return port;
+ }
+
+ // Starts Debian's aiosmtpd into the Maildir "mail"; returns the e-mail items (of action 130) that point at it
+ public string[] Smtp()
+ {
+  int port = FreePort();
+  Serve("/usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:" + port + " -c aiosmtpd.handlers.Mailbox " + P("mail"), port);
+  return new[] { "Fromerp@empresa.example", "NameEmpresa Teste", "Passsenha", "Smtp127.0.0.1", "Port" + port, "Ssl0" };
  }
 
  public string P(string name) => Path.Combine(Dir, name);
@@ -89,5 +98,5 @@ public class Run : IDisposable
  public string E(int n) => Read("E0" + n + Environment.MachineName + ".tmp");
  public void Write(string name, string text) { Directory.CreateDirectory(Path.GetDirectoryName(P(name))); File.WriteAllText(P(name), text, Ansi); }
 
- public void Dispose() { if (ws != null) ws.Kill(); try { Directory.Delete(Dir, true); } catch { } }
+ public void Dispose() { servers.ForEach(p => p.Kill()); try { Directory.Delete(Dir, true); } catch { } }
 }
