@@ -65,7 +65,8 @@ class WebServices
   if (m == "mdfeDadosMsg")
   {
    var p = Find(op, "*", 1) ?? Unzip(op.InnerText);
-   m = action.Substring(action.IndexOf("action=") + 1).Trim('"', ' ').Split('/').Last();  // SOAP 1.2: in Content-Type
+   if (action.Contains("action=")) action = action.Substring(action.IndexOf("action=") + 7);  // SOAP 1.2: in Content-Type
+   m = action.Trim('"', ' ').Split('/').Last();
    return "<" + m + "Result xmlns=\"" + ns + "\">" + MDFe(p) + "</" + m + "Result>";
   }
   string r;
