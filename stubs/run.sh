@@ -3,4 +3,5 @@
 #   stubs/run.sh 1.04880 Hashabc Sha256 Base64
 here=$(cd "$(dirname "$0")" && pwd)
 export MONO_IOMAP=all LANG=pt_BR.ISO-8859-1
-exec xvfb-run -a mono "$here/Host/bin/Debug/net48/Host.exe" "$here/../001_Classes/bin/Debug/net48/EnviaWS.exe" "$@"
+# -n: each run starts its search for a free display at its own number, so parallel runs do not take the same one
+exec xvfb-run -a -n $(($$ % 5000 + 100)) mono "$here/Host/bin/Debug/net48/Host.exe" "$here/../001_Classes/bin/Debug/net48/EnviaWS.exe" "$@"

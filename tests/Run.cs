@@ -5,6 +5,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 
+// One action at a time, as the ERP runs them: parallel runs raced for X displays
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 public class Run : IDisposable
 {
  public static readonly string Top = FindTop(AppDomain.CurrentDomain.BaseDirectory);
