@@ -8,7 +8,7 @@ public class ElrivikTests
  {
   using (var r = new Run(false))
   {
-   r.Env = "http_proxy=http://127.0.0.1:" + r.Ws();
+   r.Proxy = "http://127.0.0.1:" + r.Ws();
    Assert.Equal(1, r.Go("1.04900", "LayoutNF", "pNum123", "pVer1.04", "CodeC0042", "Obs1teste"));
    Assert.StartsWith("1-Ok\r\n", r.E(1));
    Assert.Contains("Msg.Cliente C0042 não autorizado.\r\n", r.E(1));
@@ -23,7 +23,7 @@ public class ElrivikTests
  {
   using (var r = new Run(false))
   {
-   r.Env = "http_proxy=http://127.0.0.1:" + r.Ws();
+   r.Proxy = "http://127.0.0.1:" + r.Ws();
    r.Write("local.txt", "linha 1\r\nlinha 2\r\n");
    Assert.Equal(1, r.Go("1.04910", "LayoutNF", "CodeC0042", "CorpEmpresa", "Fna1" + r.P("local.txt"), "Fna2remoto.txt"));
    Assert.Equal(r.Read("local.txt"), r.Read("area/C0042/remoto.txt"));

@@ -16,7 +16,7 @@ public class Run : IDisposable
  static string certs;
 
  public readonly string Dir = Path.Combine(Path.GetTempPath(), "ews" + Guid.NewGuid().ToString("N"));
- public string Env = "";
+ public string Proxy = "";  // http_proxy for the run
  readonly System.Collections.Generic.List<Process> servers = new System.Collections.Generic.List<Process>();
 
  public Run(bool cert = true)
@@ -40,20 +40,14 @@ public class Run : IDisposable
   }
  }
 
- public static string Sh(string cmd, string dir = null)
- {
-  var p = Process.Start(new ProcessStartInfo("bash", "-c \"" + cmd.Replace("\"", "\\\"") + "\"") { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = dir ?? "/" });
-  string o = p.StandardOutput.ReadToEnd();
-  p.WaitForExit();
-  return o;
- }
+ static void Sh(string cmd) => Process.Start(new ProcessStartInfo("bash", "-c \"" + cmd + "\"") { UseShellExecute = false }).WaitForExit();
 
  // Runs one action: items as the ERP writes them ("1.04880", "Hashabc", ...); returns the exit code
  public int Go(params string[] items)
  {
   var si = new ProcessStartInfo("bash", Top + "/stubs/run.sh '" + string.Join("' '", items) + "'") { UseShellExecute = false, WorkingDirectory = Dir };
   si.EnvironmentVariables["XDG_CONFIG_HOME"] = Dir + "/cfg";
-  foreach (var kv in Env.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) si.EnvironmentVariables[kv.Split('=')[0]] = kv.Substring(kv.IndexOf('=') + 1);
+  if (Proxy != "") si.EnvironmentVariables["http_proxy"] = Proxy;
   var p = Process.Start(si);
   p.WaitForExit();
   return p.ExitCode;
@@ -69,7 +63,7 @@ public class Run : IDisposable
  // Starts a server (a shell command run with exec), stopped with this Run, and waits until it takes connections on the port
  public void Serve(string cmd, int port)
  {
-  var p = Process.Start(new ProcessStartInfo("bash", "-c \"exec " + cmd + "\"") { UseShellExecute = false, RedirectStandardError = true });
+  var p = Process.Start(new ProcessStartInfo("bash", "-c \"exec " + cmd + "\"") { UseShellExecute = false });
   servers.Add(p);
   for (int i = 0; i < 200; i++)
   {
