@@ -138,7 +138,6 @@ class WebServices
   {
    case "enviNFe":
     var chs = All(p, "NFe").Select(Prot).ToList();
-    tp = T(p, "tpAmb");
     if (T(p, "indSinc") == "1")
      return Ret("retEnviNFe", NFE, "4.00", Stat(tp, "104", "Lote processado") + cUF + E("dhRecbto", Now()) + string.Concat(chs.Select(c => prots[c])));
     string nRec = Num();
