@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using System.Security.Cryptography.X509Certificates;
 using Xunit;
 
 public class CoreTests
@@ -55,13 +57,26 @@ public class CoreTests
   }
  }
 
+ // With two certificates, the dialog lists them as the store does: Return takes the first, Down Return the second
  [Fact]
- public void SelectCertEmptyStore153()
+ public void SelectCert153()
  {
   using (var r = new Run(false))
   {
    Assert.Equal(0, r.Go("1.04153"));
    Assert.Equal("Não há certificado digital instalado.", r.E(1));
+  }
+  using (var r = new Run())
+  {
+   Run.Sh(Run.Top + "/stubs/cert.sh " + r.P("cfg"));
+   var serials = Directory.GetFiles(r.P("cfg/.mono/certs/My"), "*.cer").Select(f => new X509Certificate2(f).GetSerialNumberString()).ToList();
+   Assert.Equal(2, serials.Count);
+   foreach (int i in new[] { 0, 1 })
+   {
+    r.Keys = i == 0 ? "Return" : "Down Return";
+    Assert.Equal(1, r.Go("1.04153"));
+    Assert.Equal("EMPRESA TESTE:12345678000195;" + serials[i], r.E(1));
+   }
   }
  }
 }

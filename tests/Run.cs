@@ -17,6 +17,7 @@ public class Run : IDisposable
 
  public readonly string Dir = Path.Combine(Path.GetTempPath(), "ews" + Guid.NewGuid().ToString("N"));
  public string Proxy = "";  // http_proxy for the run
+ public string Keys = "";   // keys that xdotool gives the run's certificate dialog, on an Xvfb display shared with it
  readonly System.Collections.Generic.List<Process> servers = new System.Collections.Generic.List<Process>();
 
  public Run(bool cert = true)
@@ -40,12 +41,16 @@ public class Run : IDisposable
   }
  }
 
- static void Sh(string cmd) => Process.Start(new ProcessStartInfo("bash", "-c \"" + cmd + "\"") { UseShellExecute = false }).WaitForExit();
+ public static void Sh(string cmd) => Process.Start(new ProcessStartInfo("bash", "-c \"" + cmd + "\"") { UseShellExecute = false }).WaitForExit();
 
  // Runs one action: items as the ERP writes them ("1.04880", "Hashabc", ...); returns the exit code
  public int Go(params string[] items)
  {
-  var si = new ProcessStartInfo("bash", Top + "/stubs/run.sh '" + string.Join("' '", items) + "'") { UseShellExecute = false, WorkingDirectory = Dir };
+  string run = Top + "/stubs/run.sh", args = " '" + string.Join("' '", items) + "'";
+  var si = Keys == "" ? new ProcessStartInfo("bash", run + args) : new ProcessStartInfo("xvfb-run", "-a bash -c '(w=$(xdotool search --sync --name " +
+   "Certificado.Digital | head -1); xdotool windowfocus --sync $w key " + Keys + ") & exec \"$0\" \"$@\"' " + run + args);
+  si.UseShellExecute = false;
+  si.WorkingDirectory = Dir;
   si.EnvironmentVariables["XDG_CONFIG_HOME"] = Dir + "/cfg";
   if (Proxy != "") si.EnvironmentVariables["http_proxy"] = Proxy;
   var p = Process.Start(si);
