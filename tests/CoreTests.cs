@@ -46,11 +46,14 @@ public class CoreTests
   using (var r = new Run())
   {
    r.Write("a.xml", "<doc><dados>Ola</dados></doc>");
-   Assert.Equal(1, r.Go("1.04890", "File1" + r.P("a.xml"), "File2" + r.P("s.xml"), "TypAs3", "Attri0", "Tag1doc", "Tag2doc"));
-   Assert.Equal("Arquivo XML assinado com sucesso.", r.E(1));
-   Assert.Contains("rsa-sha256", r.Read("s.xml"));
-   Assert.Equal(1, r.Go("1.04891", "File1" + r.P("s.xml"), "File2" + r.P("x"), "TypAs3", "Attri0"));
-   Assert.Equal("Assinatura XML correta.", r.E(1));
+   foreach (var t in new[] { new[] { "2", "2000/09/xmldsig#rsa-sha1" }, new[] { "3", "2001/04/xmldsig-more#rsa-sha256" } })  // TypAs 2 SHA-1, 3 SHA-256
+   {
+    Assert.Equal(1, r.Go("1.04890", "File1" + r.P("a.xml"), "File2" + r.P("s.xml"), "TypAs" + t[0], "Attri0", "Tag1doc", "Tag2doc"));
+    Assert.Equal("Arquivo XML assinado com sucesso.", r.E(1));
+    Assert.Equal(1, r.Go("1.04891", "File1" + r.P("s.xml"), "File2" + r.P("x"), "TypAs3", "Attri0"));
+    Assert.Equal("Assinatura XML correta.", r.E(1));
+    Assert.Contains("Método: http://www.w3.org/" + t[1] + "\r\n", r.E(4));
+   }
    File.WriteAllText(r.P("s.xml"), r.Read("s.xml").Replace("Ola", "Olb"));
    Assert.Equal(0, r.Go("1.04891", "File1" + r.P("s.xml"), "File2" + r.P("x"), "TypAs3", "Attri0"));
    Assert.Equal("Assinatura XML inválida.", r.E(1));

@@ -19,7 +19,7 @@ class WebServices
  const string NFE = "http://www.portalfiscal.inf.br/nfe", MDF = "http://www.portalfiscal.inf.br/mdfe";
  static string folder;
  static long seq = 100000;                                             // nRec, nProt, protocols, numbers
- static Dictionary<string, List<string>> lots = new Dictionary<string, List<string>>(); // nRec -> chNFe
+ static Dictionary<string, List<string>> lots = new Dictionary<string, List<string>>(); // nRec -> protNFe
  static Dictionary<string, string> prots = new Dictionary<string, string>();          // chNFe/chMDFe -> protNFe/protMDFe
  static List<string> procs = new List<string>();                                        // NSU - 1 -> nfeProc
  static List<XmlDocument> nfse = new List<XmlDocument>();                               // Numero - 1 -> CompNfse
@@ -121,14 +121,18 @@ class WebServices
  }
 
  // ---------------------------------------------------------------- NF-e / NFC-e
- static string Prot(XmlElement nfe)
+ // The protocol of an NF-e or MDF-e (tag NFe, MDFe): authorised and kept when its Signature checks with rsa-sha1, as
+ // the Portal Fiscal's signature schema fixes, else rejected with 297
+ static string Prot(XmlElement doc, string tag, string ver, string what)
  {
-  string ch = Find(nfe, "infNFe").GetAttribute("Id").Substring(3);
-  string p = "<protNFe versao=\"4.00\"><infProt>" + E("tpAmb", T(nfe, "tpAmb")) + E("verAplic", "STUB-1.00") + E("chNFe", ch) + E("dhRecbto", Now()) +
-             E("nProt", Num()) + E("digVal", T(nfe, "DigestValue")) + E("cStat", "100") + E("xMotivo", "Autorizado o uso da NF-e") + "</infProt></protNFe>";
-  prots[ch] = p;
-  procs.Add(Ret("nfeProc", NFE, "4.00", nfe.OuterXml + p));
-  return ch;
+  string ch = Find(doc, "inf" + tag).GetAttribute("Id").Substring(tag.Length);
+  bool ok = Signed(doc, 1, "xmldsig#rsa-sha1");
+  string p = "<prot" + tag + " versao=\"" + ver + "\"><infProt>" + E("tpAmb", T(doc, "tpAmb")) + E("verAplic", "STUB-1.00") + E("ch" + tag, ch) + E("dhRecbto", Now()) +
+             (ok ? E("nProt", Num()) : "") + E("digVal", T(doc, "DigestValue")) + (ok ? E("cStat", "100") + E("xMotivo", "Autorizado o uso d" + what)
+             : E("cStat", "297") + E("xMotivo", "Rejeição: Assinatura difere do calculado")) + "</infProt></prot" + tag + ">";
+  if (ok) prots[ch] = p;
+  if (ok && tag == "NFe") procs.Add(Ret("nfeProc", NFE, "4.00", doc.OuterXml + p));
+  return p;
  }
 
  static string NFe(XmlElement p)
@@ -137,17 +141,17 @@ class WebServices
   switch (p.LocalName)
   {
    case "enviNFe":
-    var chs = All(p, "NFe").Select(Prot).ToList();
+    var ps = All(p, "NFe").Select(n => Prot(n, "NFe", "4.00", "a NF-e")).ToList();
     if (T(p, "indSinc") == "1")
-     return Ret("retEnviNFe", NFE, "4.00", Stat(tp, "104", "Lote processado") + cUF + E("dhRecbto", Now()) + string.Concat(chs.Select(c => prots[c])));
+     return Ret("retEnviNFe", NFE, "4.00", Stat(tp, "104", "Lote processado") + cUF + E("dhRecbto", Now()) + string.Concat(ps));
     string nRec = Num();
-    lots[nRec] = chs;
+    lots[nRec] = ps;
     return Ret("retEnviNFe", NFE, "4.00", Stat(tp, "103", "Lote recebido com sucesso") + cUF + E("dhRecbto", Now()) + "<infRec>" + E("nRec", nRec) + E("tMed", "1") + "</infRec>");
    case "consReciNFe":
     string r = T(p, "nRec");
     if (!lots.ContainsKey(r)) return Ret("retConsReciNFe", NFE, "4.00", E("tpAmb", tp) + E("verAplic", "STUB-1.00") + E("nRec", r) + E("cStat", "106") + E("xMotivo", "Rejeição: Lote não localizado"));
     return Ret("retConsReciNFe", NFE, "4.00", E("tpAmb", tp) + E("verAplic", "STUB-1.00") + E("nRec", r) + E("cStat", "104") + E("xMotivo", "Lote processado") +
-               E("dhRecbto", Now()) + string.Concat(lots[r].Select(c => prots[c])));
+               E("dhRecbto", Now()) + string.Concat(lots[r]));
    case "consSitNFe":
     string ch = T(p, "chNFe");
     if (!prots.ContainsKey(ch)) return Ret("retConsSitNFe", NFE, "4.00", Stat(tp, "217", "Rejeição: NF-e não consta na base de dados da SEFAZ") + E("dhRecbto", Now()) + E("chNFe", ch));
@@ -183,10 +187,8 @@ class WebServices
   switch (p.LocalName)
   {
    case "MDFe":
-    ch = Find(p, "infMDFe").GetAttribute("Id").Substring(4);
-    prots[ch] = "<protMDFe versao=\"3.00\"><infProt>" + E("tpAmb", tp) + E("verAplic", "STUB-1.00") + E("chMDFe", ch) + E("dhRecbto", Now()) + E("nProt", Num()) +
-                E("digVal", T(p, "DigestValue")) + E("cStat", "100") + E("xMotivo", "Autorizado o uso do MDF-e") + "</infProt></protMDFe>";
-    return Ret("retMDFe", MDF, "3.00", E("tpAmb", tp) + E("cUF", T(p, "cUF")) + E("verAplic", "STUB-1.00") + E("cStat", "104") + E("xMotivo", "Arquivo processado") + prots[ch]);
+    return Ret("retMDFe", MDF, "3.00", E("tpAmb", tp) + E("cUF", T(p, "cUF")) + E("verAplic", "STUB-1.00") + E("cStat", "104") + E("xMotivo", "Arquivo processado") +
+               Prot(p, "MDFe", "3.00", "o MDF-e"));
    case "consSitMDFe":
     ch = T(p, "chMDFe");
     return Ret("retConsSitMDFe", MDF, "3.00", prots.ContainsKey(ch) ? Stat(tp, "100", "Autorizado o uso do MDF-e") + prots[ch] : Stat(tp, "217", "Rejeição: MDF-e não consta na base de dados da SEFAZ"));

@@ -193,8 +193,7 @@ public class ClassCertDig
                     signedXml = new SignedXml (doc2);
                 }
                 if (cIn == 3) signedXml.SigningKey = x509c2.PrivateKey;
-                if ((sha == 1) && (cIn == 3)) {
-                } else if ((sha == 1) && (cIn >= 4)) {
+                if ((sha == 1) && (cIn >= 3)) {
                     //default SHA1
                     signedXml.SignedInfo.SignatureMethod = @"http://www.w3.org/2000/09/xmldsig#rsa-sha1";
                     reference.DigestMethod = @"http://www.w3.org/2000/09/xmldsig#sha1";
