@@ -16,6 +16,22 @@ public class EsocialTests
 
  static string[] E04Lines(Run r) => r.E(4).Split('\n');
 
+ // Lot (0) and event (1) lines of E04, without their date and time
+ static string[] Lots(Run r) => E04Lines(r).Where(x => x.StartsWith("0") || x.StartsWith("1")).Select(x => x.Remove(71, 22)).ToArray();
+
+ // A second consult of the sent lot (302, 312 on its own, from a file in Dir1) writes the lot's line with its protocol
+ // and the receipts that the send's own consult got
+ static void ConsultAgain(Run r, int ctr, string name, string open, string close)
+ {
+  var sent = Lots(r);
+  string prot = sent.First(x => x.StartsWith("0")).Substring(79).Trim();
+  r.Write("in/" + name + ".xml", open + prot + close);
+  Assert.Equal(1, r.Go("1.04" + ctr, "ctr" + ctr, "tpAmb2", "Dir1" + r.P("in")));
+  var again = Lots(r);
+  Assert.Contains(prot, again[0]);
+  Assert.Equal(sent.Skip(sent.Length - again.Length), again);
+ }
+
  [Fact]
  public void SendAndConsult301()
  {
@@ -30,6 +46,8 @@ public class EsocialTests
    foreach (string id in new[] { "ID1123456780000002026121010000000001", "ID1123456780000002026121010000000002" })
     Assert.Contains(l, x => x.StartsWith("1lote1     " + id) && x.Contains("1.1.000000000"));
    Assert.False(File.Exists(r.P("E09" + System.Environment.MachineName + ".tmp")));
+   ConsultAgain(r, 302, "lote1", "<eSocial xmlns=\"http://www.esocial.gov.br/schema/lote/eventos/envio/consulta/retornoProcessamento/v1_0_0\">" +
+                "<consultaLoteEventos><protocoloEnvio>", "</protocoloEnvio></consultaLoteEventos></eSocial>");
   }
  }
 
@@ -47,6 +65,7 @@ public class EsocialTests
    var l = E04Lines(r);
    Assert.Contains(l, x => x.StartsWith("1reinf     " + id) && x.Contains("1-000000000"));
    Assert.Contains(l, x => x.StartsWith("0reinf") && x.Contains("1.8.000000000"));
+   ConsultAgain(r, 312, "reinf", "<Reinf><tpInsc>1</tpInsc><nrInsc>12345678</nrInsc><nrProtEntr>", "</nrProtEntr></Reinf>");
   }
  }
 

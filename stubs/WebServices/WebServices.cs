@@ -24,6 +24,7 @@ class WebServices
  static List<string> procs = new List<string>();                                        // NSU - 1 -> nfeProc
  static List<XmlDocument> nfse = new List<XmlDocument>();                               // Numero - 1 -> CompNfse
  static Dictionary<string, XmlElement> sped = new Dictionary<string, XmlElement>();     // protocol -> eSocial/Reinf lot
+ static Dictionary<string, string> made = new Dictionary<string, string>();             // protocol (+ event Id) -> its receipt's number
 
  static void Main(string[] a)
  {
@@ -97,6 +98,7 @@ class WebServices
  static string Echo(XmlNode n, params string[] tags) => string.Concat(tags.Select(t => E(t, T(n, t))));
  static string Now() => DateTime.Now.ToString("yyyy-MM-ddTHH:mm:sszzz");
  static string Num() => (++seq).ToString("D15");
+ static string Once(string key) => made.ContainsKey(key) ? made[key] : made[key] = Num();  // made at a lot's first processing, kept with it
  static XmlDocument Load(string s) { var d = new XmlDocument { PreserveWhitespace = true }; d.LoadXml(s); return d; }
  static XmlElement Unzip(string b64)
  {
@@ -264,9 +266,9 @@ class WebServices
    return H + "<status>" + E("cdResposta", "501") + E("descResposta", "Protocolo " + prot + " não encontrado.") + "</status></retornoProcessamentoLoteEventos></eSocial>";
   var p = sped[prot];
   return H + "<ideEmpregador>" + Echo(Find(p, "ideEmpregador"), "tpInsc", "nrInsc") + "</ideEmpregador><status>" + E("cdResposta", "201") +
-         E("descResposta", "Lote processado com sucesso.") + "</status><retornoEventos>" +
+         E("descResposta", "Lote processado com sucesso.") + "</status><dadosRecepcaoLote>" + E("protocoloEnvio", prot) + "</dadosRecepcaoLote><retornoEventos>" +
          string.Concat(All(p, "evento").Select(v => "<evento Id=\"" + v.GetAttribute("Id") + "\">" + (Signed(Find(v, "eSocial"), 1, "rsa-sha256")
-          ? "<processamento>" + E("cdResposta", "201") + E("descResposta", "Sucesso.") + "</processamento><recibo>" + E("nrRecibo", "1.1." + Num()) + "</recibo>"
+          ? "<processamento>" + E("cdResposta", "201") + E("descResposta", "Sucesso.") + "</processamento><recibo>" + E("nrRecibo", "1.1." + Once(prot + v.GetAttribute("Id"))) + "</recibo>"
           : "<processamento>" + E("cdResposta", "401") + E("descResposta", "Evento não processado.") + "<ocorrencias><ocorrencia>" + E("codigo", "142") +
             E("descricao", "Assinatura do evento ausente ou inválida.") + "</ocorrencia></ocorrencias></processamento>") + "</evento>")) +
          "</retornoEventos></retornoProcessamentoLoteEventos></eSocial>";
@@ -289,9 +291,10 @@ class WebServices
  static string ReinfConsulta(string prot)
  {
   bool ok = sped.ContainsKey(prot) && sped[prot].LocalName == "Reinf";
-  return "<Reinf xmlns=\"http://www.reinf.esocial.gov.br/schemas/evtTotalContrib/v1_05_01\"><evtTotalContrib id=\"ID" + Num() + "\"><ideRecRetorno><ideStatus>" + (ok
+  string n = ok ? Once(prot) : Num();
+  return "<Reinf xmlns=\"http://www.reinf.esocial.gov.br/schemas/evtTotalContrib/v1_05_01\"><evtTotalContrib id=\"ID" + n + "\"><ideRecRetorno><ideStatus>" + (ok
    ? E("cdRetorno", "0") + E("descRetorno", "SUCESSO") + "</ideStatus></ideRecRetorno><infoRecEv>" + E("nrProtEntr", prot) + E("dhProcess", Now()) +
-     "</infoRecEv><infoTotalContrib>" + E("nrRecArqBase", "1-" + Num()) + E("indExistInfo", "1") + "</infoTotalContrib>"
+     "</infoRecEv><infoTotalContrib>" + E("nrRecArqBase", "1-" + n) + E("indExistInfo", "1") + "</infoTotalContrib>"
    : E("cdRetorno", "1") + E("descRetorno", "ERRO") + "<regOcorrs>" + E("tpOcorr", "1") + E("codResp", "MS1088") + E("dscResp", "Protocolo " + prot + " não encontrado.") +
      "</regOcorrs></ideStatus></ideRecRetorno>") + "</evtTotalContrib></Reinf>";
  }
