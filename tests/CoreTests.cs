@@ -60,7 +60,7 @@ public class CoreTests
   }
  }
 
- // With two certificates, the dialog lists them as the store does: Return takes the first, Down Return the second
+ // An empty store stops; with two certificates the dialog lists them as the store does: Return takes the first, Down Return the second
  [Fact]
  public void SelectCert153()
  {
