@@ -177,6 +177,7 @@ public class NFeTests
    Assert.Equal(0, r.Go("1.04201", "ctr201", "sUFRJ", "cUF33", "verW4.00", "mod55", "tpNF0", "tpAmb2", "tpEmis1", "Dir1" + r.P("in"), "Dir2" + r.P("d2"), "Dir3" + r.P("d3")));
    Assert.StartsWith("Endereço web service não encontrado para:\n\nUF RJ, mod 55", r.E(1));
    Assert.Contains("e ação 201.", r.E(1));
+   Assert.True(File.Exists(r.P("d2/nf.xml")));  // nothing was sent: the signed file stays
   }
  }
 }

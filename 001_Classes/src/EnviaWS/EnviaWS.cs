@@ -689,9 +689,9 @@ public struct Cmd1
   }
  }                                                      // Fim 1. try
  catch(Exception e1)
- {ac = "Erro em EnviaNFe1:\n"+e1;BD1.MsgBoxStop1(ac,NamAct(ctr)+" (Catch)");}
+ {i=0; ac = "Erro em EnviaNFe1:\n"+e1;BD1.MsgBoxStop1(ac,NamAct(ctr)+" (Catch)");}
 
- if (i==1) BD1.remove2(fn12); // Apaga Envio (Tudo ok)
+ if (i==1 && !stop) BD1.remove2(fn12); // Apaga Envio (Tudo ok)
 
  return(aa);
  }
@@ -887,7 +887,7 @@ public struct Cmd1
    }
 
   }
-  catch(Exception) {sret = "";}
+  catch(Exception e1) {sret = "\nErro ao enviar e-mail:\n"+e1.Message;}
 
   return sret;
  }  
