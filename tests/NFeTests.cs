@@ -75,6 +75,7 @@ public class NFeTests
    r.Ws();
    r.Write("in/m1.xml", "<MDFe xmlns=\"http://www.portalfiscal.inf.br/mdfe\"><infMDFe Id=\"MDFe" + Key("58", 4) + "\" versao=\"3.00\"><ide><cUF>35</cUF><tpAmb>2</tpAmb>" +
            "<mod>58</mod><serie>1</serie><nMDF>4</nMDF></ide><emit><CNPJ>12345678000195</CNPJ><xNome>EMPRESA TESTE</xNome></emit></infMDFe></MDFe>");
+   File.WriteAllText(r.P("D13.DEN"), "\r\n" + File.ReadAllText(r.P("D13.DEN")));  // a blank line, read where the MDF-e addresses are found by muf alone
    Assert.Equal(1, Nf(r, 201, "58"));
    string proc = r.Read("d3/m1.xml");
    Assert.Contains("<mdfeProc", proc);

@@ -150,7 +150,7 @@ public class ClassConio
   if(Environment.CommandLine[i] == '\x1' || i == len - 1)  //fim ou ini
   if(Environment.CommandLine.Substring(j, n) == tag)
   {
-  Str = Environment.CommandLine.Substring(j + n, i - (j + n));
+  Str = Environment.CommandLine.Substring(j + n, i - (j + n) + (Environment.CommandLine[i] == '\x1' ? 0 : 1));
   break;
   }
   else j = i + 1;
@@ -225,7 +225,7 @@ public class ClassConio
 
 /*2A+b=N2; 2B+b=N3*/
  for(i = 0; i < j; i++)
- if((s1[i] == '\xc2' || s1[i] == '\xc3') && s1[i + 1] >= '\x80' && s1[i + 1] <= '\xbf')  //UTF
+ if((s1[i] == '\xc2' || s1[i] == '\xc3') && i + 1 < j && s1[i + 1] >= '\x80' && s1[i + 1] <= '\xbf')  //UTF
  {
   a = s1[i + 1] - '\x80';
   if(a >= 0 && a < ls) Str += (s1[i] == '\xc2' ? ic[a] : id[a]);
@@ -243,7 +243,7 @@ public class ClassConio
  int ret = 0;
 
  for(i = 0; i < j; i++)
- if((s1[i] == '\xc2' || s1[i] == '\xc3') && s1[i + 1] >= '\x80' && s1[i + 1] <= '\xbf')  //UTF
+ if((s1[i] == '\xc2' || s1[i] == '\xc3') && i + 1 < j && s1[i + 1] >= '\x80' && s1[i + 1] <= '\xbf')  //UTF
  {
   ret = 1;  //utf
   break;
@@ -617,10 +617,10 @@ public class ClassBD1
  int i, n = 1;
   try
   {
-  System.IO.FileStream FSn = fopenR1(fn1);  //zip
-  System.IO.FileStream FS = fopenW1(fn2);   //original
-  System.IO.Compression.GZipStream GZS = new System.IO.Compression.GZipStream(FSn, System.IO.Compression.CompressionMode.Decompress, false);
-
+  using(System.IO.FileStream FSn = fopenR1(fn1))  //zip
+  using(System.IO.FileStream FS = fopenW1(fn2))   //original
+  using(System.IO.Compression.GZipStream GZS = new System.IO.Compression.GZipStream(FSn, System.IO.Compression.CompressionMode.Decompress, false))
+  {
   byte[] BS = new byte[4096];
 
   do
@@ -632,6 +632,7 @@ public class ClassBD1
 
   FSn.Close();
   FS.Close();
+  }
   }
 
  catch(Exception)  /*-03*/
@@ -665,11 +666,11 @@ public class ClassBD1
 
  if(System.IO.File.Exists(path))
  {
-  SR = fopenR3(path);
+  using(SR = fopenR3(path))
   while((Str = SR.ReadLine()) != null)
   {
    s3 = Conio.Substring2(Str, 0, 20);
-   if(s3 == s1 || s3 == s2)
+   if(s3 == s1 || (typ != 0 && s3 == s2))
    {
     i = Str.Length;
     muf2 = Conio.Substring2(Str, 21, i - 21);
@@ -902,9 +903,9 @@ public class ClassFTP
    FI = new System.IO.FileInfo(Fna1);
    FWR.ContentLength = FI.Length;
 
-   FS = BD1.fopenR2(Fna1);
-   ST = BD1.fopenW4(FWR);
-
+   using(FS = BD1.fopenR2(Fna1))
+   using(ST = BD1.fopenW4(FWR))
+   {
    by = new byte[2048];
    do
    {
@@ -916,6 +917,7 @@ public class ClassFTP
    FS.Close();
    ST.Close();
    }
+   }
   }
   else
   if(n == 1)  //download
@@ -924,10 +926,10 @@ public class ClassFTP
    else
    {
    FWR.Method = "RETR";
-   FWE = (System.Net.FtpWebResponse)FWR.GetResponse();
-   ST = BD1.fopenR4(FWE);
-   FS = BD1.fopenW2(Fna1);
-
+   using(FWE = (System.Net.FtpWebResponse)FWR.GetResponse())
+   using(ST = BD1.fopenR4(FWE))
+   using(FS = BD1.fopenW2(Fna1))
+   {
    by = new byte[2048];
    do
    {
@@ -938,6 +940,7 @@ public class ClassFTP
 
    FS.Close();
    ST.Close();
+   }
    }
   }
   else
@@ -1098,6 +1101,8 @@ public class ClassMail
  {
   Buf = "Erro ao enviar e-mail para:\n\n" + Dest + "\n\n" + e.Message;
  }
+
+ MM.Dispose();
 
  if(typ == 0 && res == 0) BD1.SaveFileW1(BD1.NameRet(), Buf);
 
