@@ -56,14 +56,17 @@ public int Envio(int ctr, string url, X509Certificate2 x509c2, XmlDocument Xmldo
 
             objHttpWebRequest1.ContentLength = new UTF8Encoding(false).GetByteCount(sBuffer);
 
-            objStreamWriter1 =
-                new StreamWriter(objHttpWebRequest1.GetRequestStream());
+            using (objStreamWriter1 =
+                new StreamWriter(objHttpWebRequest1.GetRequestStream()))
+            {
             objStreamWriter1.Write(sBuffer);
             objStreamWriter1.Close();
+            }
         }
         
-        objHttpWebResponse1 =
-            (HttpWebResponse)objHttpWebRequest1.GetResponse();
+        using (objHttpWebResponse1 =
+            (HttpWebResponse)objHttpWebRequest1.GetResponse())
+        {
         objStream1 = objHttpWebResponse1.GetResponseStream();
 
         strReader1 = new StreamReader(objStream1);
@@ -71,6 +74,7 @@ public int Envio(int ctr, string url, X509Certificate2 x509c2, XmlDocument Xmldo
         strReader1.Close();
 
         objHttpWebResponse1.Close();
+        }
         
         if ((ctr == 201) || (ctr == 203) || (ctr == 1203))
         {
@@ -93,6 +97,7 @@ public int Envio(int ctr, string url, X509Certificate2 x509c2, XmlDocument Xmldo
             {
                 if ((ctr == 201) || (ctr == 203) || (ctr == 1203))
                     msgRet = clXml.ConvJsonXml(sBuffer);
+                else msgRet = sBuffer;
                 return 1;
             }
         }

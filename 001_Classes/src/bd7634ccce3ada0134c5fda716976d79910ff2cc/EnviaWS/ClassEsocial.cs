@@ -254,6 +254,7 @@ public class ClassEsocial
             if(ctr == 302 || ctr == 311 || ctr == 312)
             {
                XmlL1 = Xmldoc1.GetElementsByTagName(ctr <= 311 ? "evento" : "evtTotalContrib");
+               if(ctr == 312 && XmlL1.Count <= 0) XmlL1 = Xmldoc1.GetElementsByTagName("evtTotal");
                for(retr=0; retr+1<=XmlL1.Count; retr++)
                {
                  //Código eSocial.
