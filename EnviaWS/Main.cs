@@ -9,7 +9,7 @@ namespace EnviaWS
    {
     int i, j = 0;
 
-   try  /*-03*/
+   try
    {
     if(Environment.CommandLine == null) return(j);
     if(Environment.CommandLine.Length <= 7) ;
@@ -93,7 +93,7 @@ namespace EnviaWS
     }
    }
    
-   catch(Exception e)  /*-03*/
+   catch(Exception e)
    {
     j = 0;
 
@@ -157,7 +157,7 @@ public class ClassConio
   }
   }
 
-  catch(Exception)  /*-03*/
+  catch(Exception)
   {
   Str = "";
   }
@@ -295,7 +295,7 @@ public class ClassConio
   i = s == "" ? 0 : Convert.ToInt32(s);
  }
  
- catch(Exception)  /*-03*/
+ catch(Exception)
  {
   i = 0;
  }
@@ -311,7 +311,7 @@ public class ClassConio
   l = s == "" ? 0 : Convert.ToInt64(s);
  }
  
- catch(Exception)  /*-03*/
+ catch(Exception)
  {
   l = 0;
  }
@@ -428,7 +428,7 @@ public class ClassBD1
   SR.Close();
  }
  
- catch(Exception)  /*-03*/
+ catch(Exception)
  {
   Buf = "";
  }
@@ -448,7 +448,7 @@ public class ClassBD1
   FS.Close();
  }
  
- catch(Exception)  /*-03*/
+ catch(Exception)
  {
   by = null;
  }
@@ -467,7 +467,7 @@ public class ClassBD1
   SW.Close();
  }
  
- catch(Exception)  /*-03*/
+ catch(Exception)
  {
   i = 0;
   MessageBox.Show("Erro ao gravar arquivo.", "SaveFileW1", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -486,7 +486,7 @@ public class ClassBD1
   SW.Close();
  }
  
- catch(Exception)  /*-03*/
+ catch(Exception)
  {
   i = 0;
  }
@@ -504,7 +504,7 @@ public class ClassBD1
   SW.Close();
  }
  
- catch(Exception)  /*-03*/
+ catch(Exception)
  {
   i = 0;
   MessageBox.Show("Erro ao gravar arquivo.", "SaveFileA1", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -635,7 +635,7 @@ public class ClassBD1
   }
   }
 
- catch(Exception)  /*-03*/
+ catch(Exception)
  {
   n = 0;
  }
@@ -715,7 +715,7 @@ public class ClassBank
   else Buf = Conio.btohexa(b1);
   }
  }
- catch(Exception)  /*-03*/
+ catch(Exception)
  {
   Buf = "";
  }
@@ -741,7 +741,7 @@ public class ClassBank
  if(BD1.SaveFileW1(BD1.NameRet(), HashCode1(cod, sha, bas)) == 1) n = 1;
  }
 
- catch(Exception e)  /*-03*/
+ catch(Exception e)
  {
   BD1.MsgBoxStop1("Erro em HashCode2:\n" + e.Message, "HashCode2 (Catch)");
   n = 0;
@@ -758,7 +758,7 @@ public class ClassXml  //Lê xml, arquivo e variável, tratar "erro"
  {
  int i = ind < 0 ? 0 : ind;
  string Str = "";
- try  /*-03*/
+ try
  {
  if(tag != "")
  {
@@ -767,7 +767,7 @@ public class ClassXml  //Lê xml, arquivo e variável, tratar "erro"
  if(ind < 0 && NoL.Count > 1) Str = "";
  }
  }
- catch(Exception)  /*-03*/
+ catch(Exception)
  {
   Str = "";
  }
@@ -788,12 +788,12 @@ public class ClassXml  //Lê xml, arquivo e variável, tratar "erro"
  public string GetAtt1(System.Xml.XmlDocument Xmldoc, string tag, string Id, int ind)
  {
  string Str = "";
- try  /*-03*/
+ try
  {
  System.Xml.XmlNodeList NoL = Xmldoc.GetElementsByTagName(tag);
  if(NoL.Count >= ind + 1) Str = GetAtt2(NoL, Id, ind);
  }
- catch(Exception)  /*-03*/
+ catch(Exception)
  {
   Str = "";
  }
@@ -804,7 +804,7 @@ public class ClassXml  //Lê xml, arquivo e variável, tratar "erro"
  public string GetAtt2(System.Xml.XmlNodeList NoL, string Id, int ind)
  {
  string Str = "";
- try  /*-03*/
+ try
  {
  System.Xml.XmlAttributeCollection ArC = NoL.Item(ind).Attributes;
 
@@ -815,7 +815,7 @@ public class ClassXml  //Lê xml, arquivo e variável, tratar "erro"
   break;
  }
  }
- catch(Exception)  /*-03*/
+ catch(Exception)
  {
   Str = "";
  }
