@@ -139,15 +139,13 @@ public class ClassCertDig
     //Assinatura de arquivo XML de acordo com as Tags informadas
     //-------------------------------------------------------
     public int SignFileXml(DialogBox1 DiaL, string fn1, string fn2, X509Certificate2 x509c2, string xPin, int sha,
-                           int ta1, string Uri1, int ind1, string Uri2, int ind2,
+                           int ta1, string xTag1, int ind1, string xTag2, int ind2,
                            string refUr, string refId, int ind3, int max)
     {
         int    i = 1;
         int    e;
         int    e0 = 0;
         int    cIn = 3;
-        string xTag1;
-        string xTag2;
         string s;
         XmlDocument doc1 = new XmlDocument();
         XmlDocument doc2 = new XmlDocument();
@@ -169,16 +167,14 @@ public class ClassCertDig
             SetPassCert(x509c2, xPin);
             doc1.PreserveWhitespace = false;
             doc1.Load (fn1);
-            xTag1 = Uri1;
-            xTag2 = Uri2;
             nodes1 = doc1.GetElementsByTagName (xTag1);
             nodes2 = doc1.GetElementsByTagName (xTag2);
             if ((nodes1.Count < ind1 + 1) && (i == 1)) {
-                BD1.MsgBoxStop1 ("A tag onde a assinatura será inserida (" + Uri1 + ") não existe.", "SignFileXml"); 
+                BD1.MsgBoxStop1 ("A tag onde a assinatura será inserida (" + xTag1 + ") não existe.", "SignFileXml"); 
                 goto L0; 
             }
             if ((nodes2.Count < ind2 + 1) && (i == 1)) {
-                BD1.MsgBoxStop1 ("A tag a ser assinada (" + Uri2 + ") não existe.", "SignFileXml"); 
+                BD1.MsgBoxStop1 ("A tag a ser assinada (" + xTag2 + ") não existe.", "SignFileXml"); 
                 goto L0; 
             }
             e = nodes1.Count - ind1;
@@ -221,7 +217,7 @@ public class ClassCertDig
                 signedXml.KeyInfo = keyInfo;
                 signedXml.ComputeSignature ();
                 signature = signedXml.GetXml ();
-                newNode = doc1.ImportNode ((XmlNode)signature, true);
+                newNode = doc1.ImportNode (signature, true);
                 nodes1.Item (ind1).AppendChild (newNode);
 
                 if (++i > max) break;
@@ -262,7 +258,6 @@ public class ClassCertDig
         XmlNodeList nodeList;
         SignedXml signedXml;
         ClassConio Conio = new ClassConio();
-        Exception excpt;
 
         try {
             if ((ctr == 0) && ((ty1 == 2) || (ty1 == 3))) {
@@ -285,7 +280,7 @@ public class ClassCertDig
                 } catch { 
                     e = 0;
                 }
-                cms = new SignedCms (ci, (ty1 == 0 ? false : true));
+                cms = new SignedCms (ci, ty1 != 0);
                 if (e == 1) cms.Decode (bytes);
                 x509C2 = SelCert1 (xNam, xSer, 1);
                 if (x509C2 == null) goto L10;
@@ -316,15 +311,13 @@ public class ClassCertDig
                     bytes = BD1.ReadFile3 (fn1);
                     try {
                         cms.Decode (bytes); 
-                    } catch (Exception exc0) {
-                       excpt = exc0;
+                    } catch (Exception excpt) {
                        BD1.MsgBoxStop1 ("Erro ao decodificar o arquivo." + "\n\n" + excpt.Message, "SignFilePKCS"); 
                        goto L10;
                     }
                     try {                        
-                        if (ty2 == 0) cms.CheckSignature (true); else cms.CheckSignature (false);
-                    } catch (Exception exc0) {
-                       excpt = exc0;
+                        cms.CheckSignature (ty2 == 0);
+                    } catch (Exception excpt) {
                        BD1.MsgBoxStop1 ((ty2 == 0 ? "Assinatura P7S inválida." : "Assinatura P7S com verificação de certificado inválida.") + "\n\n" + excpt.Message, "SignFilePKCS"); 
                        goto L10;
                     }
@@ -372,8 +365,7 @@ public class ClassCertDig
                     goto L10;
                 }
             }
-        } catch (Exception exc1) {
-           excpt = exc1;
+        } catch (Exception excpt) {
            e0 = 0;
            BD1.MsgBoxStop1 ("Erro ao " + (ctr == 0 ? "assinar" : "checar") +" o arquivo." + "\n\n" + excpt.Message, "SignFilePKCS (Catch)");
         }

@@ -16,7 +16,6 @@ public class ClassEsocial
       System.IO.StreamReader sR;
       System.IO.DirectoryInfo dIr1;
       System.IO.FileInfo[] fIA;
-      System.IO.FileInfo fI;
       System.Security.Cryptography.X509Certificates.X509Certificate2 x509c2 = new System.Security.Cryptography.X509Certificates.X509Certificate2();
       DialogBox1 DiaL = new DialogBox1("eSocial",300,80);
 
@@ -50,9 +49,8 @@ public class ClassEsocial
          BD1.remove2(BD1.NameTr4());
          BD1.remove2(BD1.NameTr9());
 
-         foreach(System.IO.FileInfo f1 in fIA)
+         foreach(System.IO.FileInfo fI in fIA)
          {
-            fI = f1;
             id1 = NameXml100(fI.Name);
             fn2 = pth1 + @"\" + fI.Name;
 
@@ -97,10 +95,10 @@ public class ClassEsocial
                k = 0;
                for(sR=BD1.fopenR3(BD1.NameTr9()); ((s1=sR.ReadLine())!=null); )
                {
-                  nl1 = Conio.Substring2(s1,  0, 10).TrimEnd(new char[]{});
-                  tpi = Conio.Substring2(s1, 10,  1).TrimEnd(new char[]{});
-                  nri = Conio.Substring2(s1, 11, 15).TrimEnd(new char[]{});
-                  rtr = Conio.Substring2(s1, 26, 40).TrimEnd(new char[]{});
+                  nl1 = Conio.Substring2(s1,  0, 10).TrimEnd();
+                  tpi = Conio.Substring2(s1, 10,  1).TrimEnd();
+                  nri = Conio.Substring2(s1, 11, 15).TrimEnd();
+                  rtr = Conio.Substring2(s1, 26, 40).TrimEnd();
                   if(ctr <= 309)
                   {
                      fn2=Xml2.CabXml1Utf(0)+Xml2.CabXml2Es3("v1_0_0")+Xml2.fpXmlt1("consultaLoteEventos")+Xml2.fpXmlsa("protocoloEnvio",rtr)+Xml2.fpXmlt2("consultaLoteEventos")+Xml2.fpXmlt2("eSocial");

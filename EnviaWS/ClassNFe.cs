@@ -77,7 +77,6 @@ public struct Cmd1
 
   DirectoryInfo di;
   FileInfo[]    dfi;
-  FileInfo      dfi1;
 
   X509Certificate2 x509c2 = new X509Certificate2();
 
@@ -147,9 +146,8 @@ public struct Cmd1
    x509c2 = CerD.SelCert1(cmd1.xNam,cmd1.xSer,1);
    BD1.remove2(BD1.NameTr4());
 
-   foreach(FileInfo dfi2 in dfi)                        // NF-e while lote de xml
+   foreach(FileInfo dfi1 in dfi)                        // NF-e while lote de xml
    {
-    dfi1  = dfi2;
     af    = NameXml100(dfi1.Name);
     ac    = cmd1.di1+"\\"+dfi1.Name;
     ae    = cmd1.di2+"\\"+dfi1.Name;

@@ -194,11 +194,10 @@ public class ClassConio
 
  public string atohexa(string s1)
  {
- string Str = ""; char ch;
+ string Str = "";
 
- foreach(char c1_ in s1)
- {ch = c1_;
- Str += ((int)ch).ToString("X2");}
+ foreach(char ch in s1)
+ Str += ((int)ch).ToString("X2");
 
  return(Str);
  }
@@ -808,10 +807,10 @@ public class ClassXml  //Lê xml, arquivo e variável, tratar "erro"
  {
  System.Xml.XmlAttributeCollection ArC = NoL.Item(ind).Attributes;
 
- foreach(System.Xml.XmlAttribute c1_ in ArC)
- if(c1_.Name == Id)
+ foreach(System.Xml.XmlAttribute Att in ArC)
+ if(Att.Name == Id)
  {
-  Str = c1_.InnerText;
+  Str = Att.InnerText;
   break;
  }
  }
