@@ -73,7 +73,7 @@ public struct Cmd1
 
   bool ok;
 
-  string s,aa,ab,ac,ad,ae,af;
+  string s,tag1,tag2,fn1,fnTmp,fn2,fna1;
 
   DirectoryInfo di;
   FileInfo[]    dfi;
@@ -128,19 +128,19 @@ public struct Cmd1
    }
    else cmd1.cMun = "";
 
-   if      (cmd1.tpNF!=0 && (ctr==201 || ctr==210)) aa = "Rps";
-   else if (cmd1.tpNF!=0 && ctr==204)               aa = "Pedido";
-   else if (cmd1.tpNF==0 && (ctr==201 || ctr==202 || ctr==203 || ctr==209 || ctr==210)) aa = cmd1.mod==m58 ? "MDFe"  : "NFe";
-   else if (cmd1.tpNF==0 && ctr==204)               aa = cmd1.mod==m58 ? "eventoMDFe" : "evento";
-   else if (cmd1.tpNF==0 && ctr==205)               aa = "inutNFe";
-   else                                             aa = "";
+   if      (cmd1.tpNF!=0 && (ctr==201 || ctr==210)) tag1 = "Rps";
+   else if (cmd1.tpNF!=0 && ctr==204)               tag1 = "Pedido";
+   else if (cmd1.tpNF==0 && (ctr==201 || ctr==202 || ctr==203 || ctr==209 || ctr==210)) tag1 = cmd1.mod==m58 ? "MDFe"  : "NFe";
+   else if (cmd1.tpNF==0 && ctr==204)               tag1 = cmd1.mod==m58 ? "eventoMDFe" : "evento";
+   else if (cmd1.tpNF==0 && ctr==205)               tag1 = "inutNFe";
+   else                                             tag1 = "";
 
-   if      (cmd1.tpNF!=0 && (ctr==201 || ctr==210)) ab = "InfDeclaracaoPrestacaoServico";
-   else if (cmd1.tpNF!=0 && ctr==204)               ab = "InfPedidoCancelamento";
-   else if (cmd1.tpNF==0 && (ctr==201 || ctr==202 || ctr==203 || ctr==209 || ctr==210)) ab = cmd1.mod==m58 ? "infMDFe"  : "infNFe";
-   else if (cmd1.tpNF==0 && ctr==204)               ab = "infEvento";
-   else if (cmd1.tpNF==0 && ctr==205)               ab = "infInut";
-   else                                             ab = "";
+   if      (cmd1.tpNF!=0 && (ctr==201 || ctr==210)) tag2 = "InfDeclaracaoPrestacaoServico";
+   else if (cmd1.tpNF!=0 && ctr==204)               tag2 = "InfPedidoCancelamento";
+   else if (cmd1.tpNF==0 && (ctr==201 || ctr==202 || ctr==203 || ctr==209 || ctr==210)) tag2 = cmd1.mod==m58 ? "infMDFe"  : "infNFe";
+   else if (cmd1.tpNF==0 && ctr==204)               tag2 = "infEvento";
+   else if (cmd1.tpNF==0 && ctr==205)               tag2 = "infInut";
+   else                                             tag2 = "";
 
    BD1.SetStatus(DiaL,"Selecionando certificado");
    x509c2 = CerD.SelCert1(cmd1.xNam,cmd1.xSer,1);
@@ -148,20 +148,20 @@ public struct Cmd1
 
    foreach(FileInfo dfi1 in dfi)                        // NF-e while lote de xml
    {
-    af    = NameXml100(dfi1.Name);
-    ac    = cmd1.di1+"\\"+dfi1.Name;
-    ae    = cmd1.di2+"\\"+dfi1.Name;
+    fna1  = NameXml100(dfi1.Name);
+    fn1   = cmd1.di1+"\\"+dfi1.Name;
+    fn2   = cmd1.di2+"\\"+dfi1.Name;
     if (cmd1.tpNF==0 && ctr==203)
-    {i  = 1; ad=NameXml203(cmd1.di1,af);}
-    else {i = 0; ad="";}
+    {i  = 1; fnTmp=NameXml203(cmd1.di1,fna1);}
+    else {i = 0; fnTmp="";}
 
     if (x509c2 == null) e = 0;
     else
     {
      e = 1;
-     if (ab == "") e = 0;
-     if (i==1 && !File.Exists(ad)) e = 0;
-     if (cmd1.tpNF==0 && (ctr==202 || ctr==203) && File.Exists(ae)) e = 0;
+     if (tag2 == "") e = 0;
+     if (i==1 && !File.Exists(fnTmp)) e = 0;
+     if (cmd1.tpNF==0 && (ctr==202 || ctr==203) && File.Exists(fn2)) e = 0;
 
      ok = true;
 
@@ -169,36 +169,36 @@ public struct Cmd1
      else      // Assinar
      {
       BD1.SetStatus(DiaL,"Assinando");
-      s = i==1 ? ad : ac;
+      s = i==1 ? fnTmp : fn1;
 
-      if (CerD.SignFileXml(DiaL,s,ae,x509c2,cmd1.xPin,1,0,
-                           aa,0,
-                           ab,0,
-                           ab,"Id",0,ctr==204 ? 99 : 1)==0) ok = false;
+      if (CerD.SignFileXml(DiaL,s,fn2,x509c2,cmd1.xPin,1,0,
+                           tag1,0,
+                           tag2,0,
+                           tag2,"Id",0,ctr==204 ? 99 : 1)==0) ok = false;
 
       if (ok && cmd1.tpNF==1 && (ctr==201 || ctr==210)) // NF-e
       {
-       if (CerD.SignFileXml(DiaL,ae,ae,x509c2,cmd1.xPin,1,0,
+       if (CerD.SignFileXml(DiaL,fn2,fn2,x509c2,cmd1.xPin,1,0,
                             "EnviarLoteRpsSincronoEnvio",0,
                             "LoteRps",0,
                             "LoteRps","Id",0,1)==0) ok = false;
       }
 
       if (ok && cmd1.tpNF==0 &&                         // NF-e
-          infNFeSupl(cmd1,ae,ctr)==0) ok = false;
+          infNFeSupl(cmd1,fn2,ctr)==0) ok = false;
      }
 
      if (ok)
      {
       if (ctr==209 || ctr==210) n++;
-      else n += EnviaNFe1(DiaL,cmd1,ctr,x509c2,e==0 || i==1 ? ac : ae,i==1 ? ae : "",af);
+      else n += EnviaNFe1(DiaL,cmd1,ctr,x509c2,e==0 || i==1 ? fn1 : fn2,i==1 ? fn2 : "",fna1);
      }
     }
 
 // Bloco sempre executado
-     BD1.remove2(ac);                                   // Sempre apaga o Envio se existe
-     BD1.remove2(ad);
-     if (e==1 && i==1) BD1.remove2(ae);
+     BD1.remove2(fn1);                                   // Sempre apaga o Envio se existe
+     BD1.remove2(fnTmp);
+     if (e==1 && i==1) BD1.remove2(fn2);
      if (ctr==204) break;                               // Evento encerra a busca
    }                                                    // Fim while lote de xml
 // Bloco sempre executado
@@ -218,86 +218,86 @@ public struct Cmd1
   int a,e,i;
   int n     =  1;
 
-  string s,aa,ab,ac,ad,ae,af,ag,ah,ai,aj;
+  string s,xml,mod,cha,dia,vNF,dig,urlQr,urlCha,qrCode,tagEnd;
 
   System.Xml.XmlDocument Xmldoc1 = new System.Xml.XmlDocument();
   ClassBank BAH1 = new ClassBank(); // Hash
 
   Xmldoc1.Load(fn2);
 
-  ab = Xml2.GetTag2(Xmldoc1,"mod",0);
-  if (ab==m58 || ab==m65)
+  mod = Xml2.GetTag2(Xmldoc1,"mod",0);
+  if (mod==m58 || mod==m65)
   {
    if (ctr==201 ||  ctr==202 || ctr==203 || ctr==209 || ctr==210)
    {
     n = 0;
-    s = ab==m58 ? "SVRS0"+ab : cmd1.sUF+"000"+ab;
+    s = mod==m58 ? "SVRS0"+mod : cmd1.sUF+"000"+mod;
 
-    ag = BD1.FindUrlWebServ(211,s,cmd1.verW,TpEmi9(cmd1.tpEmis),cmd1.tpAmb,0);
-    if (ag=="") BD1.MsgBoxStop1("Endereço QR Code não encontrado.",ab==m58 ? "infMDFeSupl" : "infNFeSupl");
+    urlQr = BD1.FindUrlWebServ(211,s,cmd1.verW,TpEmi9(cmd1.tpEmis),cmd1.tpAmb,0);
+    if (urlQr=="") BD1.MsgBoxStop1("Endereço QR Code não encontrado.",mod==m58 ? "infMDFeSupl" : "infNFeSupl");
     else
     {
-    ah = ab==m58 ? "x" : BD1.FindUrlWebServ(212,s,cmd1.verW,TpEmi9(cmd1.tpEmis),cmd1.tpAmb,0);
-    if (ah=="")  BD1.MsgBoxStop1("Endereço consulta NF não encontrado.","infNFeSupl");
+    urlCha = mod==m58 ? "x" : BD1.FindUrlWebServ(212,s,cmd1.verW,TpEmi9(cmd1.tpEmis),cmd1.tpAmb,0);
+    if (urlCha=="")  BD1.MsgBoxStop1("Endereço consulta NF não encontrado.","infNFeSupl");
     else
     {
 // Montar qrCode
-    ac = Xml2.GetAtt1(Xmldoc1,ab==m58 ? "infMDFe" : "infNFe","Id",0).Substring(ab==m58 ? 4 : 3);
+    cha = Xml2.GetAtt1(Xmldoc1,mod==m58 ? "infMDFe" : "infNFe","Id",0).Substring(mod==m58 ? 4 : 3);
 
-    if (ab==m58 && cmd1.tpEmis<=8)
-     ai  = ag+"?chMDFe="+ac+"&tpAmb="+cmd1.tpAmb;
+    if (mod==m58 && cmd1.tpEmis<=8)
+     qrCode = urlQr+"?chMDFe="+cha+"&tpAmb="+cmd1.tpAmb;
     else
-    if (ab==m65 && cmd1.tpEmis<=8)
+    if (mod==m65 && cmd1.tpEmis<=8)
     {
-     s   = ac+"|2|"+cmd1.tpAmb+"|"+cmd1.cscId+cmd1.cscCo;
-     ai  = ag+"?p="+ac+"|2|"+cmd1.tpAmb+"|"+cmd1.cscId+"|"+BAH1.HashCode1(s,1,0);
+     s   = cha+"|2|"+cmd1.tpAmb+"|"+cmd1.cscId+cmd1.cscCo;
+     qrCode = urlQr+"?p="+cha+"|2|"+cmd1.tpAmb+"|"+cmd1.cscId+"|"+BAH1.HashCode1(s,1,0);
     }
     else
-    if (ab==m58 && cmd1.tpEmis==9)
+    if (mod==m58 && cmd1.tpEmis==9)
     {
      s   = ""; // Aguardar definição do cálculo
-     ai  = ag+"?chMDFe="+ac+"&tpAmb="+cmd1.tpAmb+"&sign="+s;
+     qrCode = urlQr+"?chMDFe="+cha+"&tpAmb="+cmd1.tpAmb+"&sign="+s;
     }
     else
-    if (ab==m65 && cmd1.tpEmis==9)
+    if (mod==m65 && cmd1.tpEmis==9)
     {
-     s   = Xml2.GetTag2(Xmldoc1,"dhEmi",0);    ad=Conio.utctodat1(s);
-     ae  = Xml2.GetTag2(Xmldoc1,"vNF",0);
-     s   = Xml2.GetTag2(Xmldoc1,"DigestValue",0);   af=Conio.atohexa(s);
-     s   = ac+"|2|"+cmd1.tpAmb+"|"+ad+"|"+ae+"|"+af+"|"+cmd1.cscId+cmd1.cscCo;
-     ai  = ag+"?p="+ac+"|2|"+cmd1.tpAmb+"|"+ad+"|"+ae+"|"+af+"|"+cmd1.cscId+"|"+BAH1.HashCode1(s,1,0);
+     s   = Xml2.GetTag2(Xmldoc1,"dhEmi",0);    dia=Conio.utctodat1(s);
+     vNF = Xml2.GetTag2(Xmldoc1,"vNF",0);
+     s   = Xml2.GetTag2(Xmldoc1,"DigestValue",0);   dig=Conio.atohexa(s);
+     s   = cha+"|2|"+cmd1.tpAmb+"|"+dia+"|"+vNF+"|"+dig+"|"+cmd1.cscId+cmd1.cscCo;
+     qrCode = urlQr+"?p="+cha+"|2|"+cmd1.tpAmb+"|"+dia+"|"+vNF+"|"+dig+"|"+cmd1.cscId+"|"+BAH1.HashCode1(s,1,0);
     }
-    else ai = "";
+    else qrCode = "";
 
 // Gravar qrCode
     s   = Xmldoc1.OuterXml;
-    aj  = ab==m58 ? "</infMDFe>" : "</infNFe>";
-    aa  = "";
+    tagEnd = mod==m58 ? "</infMDFe>" : "</infNFe>";
+    xml = "";
     e   = s.Length;
-    i   = aj.Length;
+    i   = tagEnd.Length;
 
     for (a=0;a<e;a++)
     {
-     if (Conio.Substring2(s,a,i)==aj)
+     if (Conio.Substring2(s,a,i)==tagEnd)
      {
       a += i;
-      aa = Conio.Substring2(s,0,a);
+      xml = Conio.Substring2(s,0,a);
       break;
      }
     }
 
-    if (aa=="") BD1.MsgBoxStop1("Tag "+aj+" não encontrada.",ab==m58 ? "infMDFeSupl" : "infNFeSupl");
+    if (xml=="") BD1.MsgBoxStop1("Tag "+tagEnd+" não encontrada.",mod==m58 ? "infMDFeSupl" : "infNFeSupl");
     else
     {
-    if (ab==m58)
-     aa  = aa+Xml2.fpXmlt1("infMDFeSupl")+Xml2.fpXmlsC("qrCodMDFe",ai)+Xml2.fpXmlt2("infMDFeSupl");
-    if (ab==m65)
-     aa  = aa+Xml2.fpXmlt1("infNFeSupl")+Xml2.fpXmlsC("qrCode",ai)+
-               Xml2.fpXmlsa("urlChave",ah)+Xml2.fpXmlt2("infNFeSupl");
-    aa  = aa+Conio.Substring2(s,a,e-a);
+    if (mod==m58)
+     xml = xml+Xml2.fpXmlt1("infMDFeSupl")+Xml2.fpXmlsC("qrCodMDFe",qrCode)+Xml2.fpXmlt2("infMDFeSupl");
+    if (mod==m65)
+     xml = xml+Xml2.fpXmlt1("infNFeSupl")+Xml2.fpXmlsC("qrCode",qrCode)+
+               Xml2.fpXmlsa("urlChave",urlCha)+Xml2.fpXmlt2("infNFeSupl");
+    xml = xml+Conio.Substring2(s,a,e-a);
 
-    i = BD1.SaveFileW1(fn2,aa);
-    if (i==0) BD1.MsgBoxStop1("Erro ao gravar o arquivo com o QR Code.",ab==m58 ? "infMDFeSupl" : "infNFeSupl");
+    i = BD1.SaveFileW1(fn2,xml);
+    if (i==0) BD1.MsgBoxStop1("Erro ao gravar o arquivo com o QR Code.",mod==m58 ? "infMDFeSupl" : "infNFeSupl");
     else n = 1;
     }
     }
@@ -318,16 +318,16 @@ public struct Cmd1
  int a,e;
  int i       =  1;
  int n       =  0;
- int s       = ctr==201 ? 15 : 1;
- int aa      =  0;
+ int nMax    = ctr==201 ? 15 : 1;
+ int ret     =  0;
 
  long ab;
 
  bool stop   = false;
 
- string ac="",ad,ae,af,ag;
- string ah="",ai="";
- string aj,ak,al="",am="";
+ string ac="",ad,ae,af,num;
+ string ver="",nRec="";
+ string cdr1,cdr2,msg="",pth="";
 
  XmlDocument Xmldoc1 = new XmlDocument();
  XmlDocument Xmldoc2 = new XmlDocument();
@@ -337,7 +337,7 @@ public struct Cmd1
   BD1.SetStatus(DiaL,"Transmitindo");
   Xmldoc1.Load(fn12);
 
-  ag  = Xml2.GetTag2(Xmldoc1,cmd1.tpNF==0 ? cmd1.mod==m58 ? (ctr==201 ? "nMDF" : "chMDFe") : (ctr==201 ? "nNF" : "chNFe") : "Numero",0);
+  num = Xml2.GetTag2(Xmldoc1,cmd1.tpNF==0 ? cmd1.mod==m58 ? (ctr==201 ? "nMDF" : "chMDFe") : (ctr==201 ? "nNF" : "chNFe") : "Numero",0);
 
   while(true) // Reenvio de lote OK com retorno NOK temporario
   {
@@ -349,9 +349,9 @@ public struct Cmd1
    if (n>=2) System.Threading.Thread.Sleep(1000);
 
    ac = Xml2.CabXml1Utf(0)+
-        Xml2.CabXml2NF1(cmd1.mod==m58 ? "consReciMDFe" : "consReciNFe",cmd1.mod==m58 ? 1 : 0,ah)+
+        Xml2.CabXml2NF1(cmd1.mod==m58 ? "consReciMDFe" : "consReciNFe",cmd1.mod==m58 ? 1 : 0,ver)+
         Xml2.fpXmlsa("tpAmb",cmd1.tpAmb)+
-        Xml2.fpXmlsa("nRec",ai)+
+        Xml2.fpXmlsa("nRec",nRec)+
         Xml2.fpXmlt2(cmd1.mod==m58 ? "consReciMDFe" : "consReciNFe");
   }
 
@@ -373,90 +373,90 @@ public struct Cmd1
 
   BD1.SetStatus(DiaL,"Processando retorno");
 
-  aj    = ak  = "";
-  al    = cmd1.tpAmb=="1" ? "" : "Ambiente de teste "+cmd1.tpAmb+".";
+  cdr1  = cdr2 = "";
+  msg   = cmd1.tpAmb=="1" ? "" : "Ambiente de teste "+cmd1.tpAmb+".";
 
   if (cmd1.tpNF==0)
   {
    a    = (Xml2.GetTag2(Xmldoc2,"cStat",2)!="" && ctr==204) ? 2 : 1;
 
-   aj   = Xml2.GetTag2(Xmldoc2,"cStat",0);
+   cdr1 = Xml2.GetTag2(Xmldoc2,"cStat",0);
    ac   = Xml2.GetTag2(Xmldoc2,"xMotivo",0);
-   ak   = Xml2.GetTag2(Xmldoc2,"cStat",1);
+   cdr2 = Xml2.GetTag2(Xmldoc2,"cStat",1);
    ad   = Xml2.GetTag2(Xmldoc2,"xMotivo",1);
 
-   if (ag!="" && a==1) al += xMot1(al)+(ctr<=202 ? (cmd1.mod==m58 ? "MDF " : "NF ") : "Chave ")+ag; // NFe
+   if (num!="" && a==1) msg += xMot1(msg)+(ctr<=202 ? (cmd1.mod==m58 ? "MDF " : "NF ") : "Chave ")+num; // NFe
 
-   if ((ctr==201 || ctr==202) && Cdr104(aj,ak)==1) {}
-   else al += xMot1(al)+aj+" - "+ac;
+   if ((ctr==201 || ctr==202) && Cdr104(cdr1,cdr2)==1) {}
+   else msg += xMot1(msg)+cdr1+" - "+ac;
 
-   if (ctr!=203 && a==1 && (ak!="" || ad!="")) al += xMot1(al)+ak+" - "+ad;
+   if (ctr!=203 && a==1 && (cdr2!="" || ad!="")) msg += xMot1(msg)+cdr2+" - "+ad;
 
-   if (ctr==201 && Cdr104(aj,ak)==1) ctr = 202; // Reenvia Consulta da Recepcao
+   if (ctr==201 && Cdr104(cdr1,cdr2)==1) ctr = 202; // Reenvia Consulta da Recepcao
   }
   else // NFs
   {
    if (cmd1.tpNF==1)
    {
-     al += xMot1(al)+(ctr<=203 ? "RPS " : "NF ")+ag; // NFs
+     msg += xMot1(msg)+(ctr<=203 ? "RPS " : "NF ")+num; // NFs
 
-     aj = Xml2.GetTag2(Xmldoc2,"Codigo",0);
+     cdr1 = Xml2.GetTag2(Xmldoc2,"Codigo",0);
      ac = Xml2.GetTag2(Xmldoc2,"Mensagem",0);
 
-     if (aj!="" || ac!="") al += xMot1(al)+aj+" - "+Conio.ConvUtf8Ansi(ac);
+     if (cdr1!="" || ac!="") msg += xMot1(msg)+cdr1+" - "+Conio.ConvUtf8Ansi(ac);
 
      ac = Xml2.GetTag2(Xmldoc2,"Correcao",0);
-     if (ac!="") al +=     xMot1(al)+Conio.ConvUtf8Ansi(ac);
+     if (ac!="") msg +=     xMot1(msg)+Conio.ConvUtf8Ansi(ac);
 
-     if (ctr<=203 && aj=="")
+     if (ctr<=203 && cdr1=="")
      {
       ac = Xml2.GetTag2(Xmldoc2,"Numero",0);
-      if (ac!="") al += xMot1(al)+"NF "+ac; else al += xMot1(al)+"Número da NF não retornado.";
+      if (ac!="") msg += xMot1(msg)+"NF "+ac; else msg += xMot1(msg)+"Número da NF não retornado.";
 
       ad = Xml2.GetTag2(Xmldoc2,"CodigoVerificacao",0);
-      if (ad!="") {} else al += xMot1(al)+"Código da NF não retornado.";
+      if (ad!="") {} else msg += xMot1(msg)+"Código da NF não retornado.";
 
-      if (ac!="" && ad!="") {aj="OK";      al += xMot1(al)+"Autorizado o uso da NF.";}
+      if (ac!="" && ad!="") {cdr1="OK";      msg += xMot1(msg)+"Autorizado o uso da NF.";}
      }
      else
      {
-      if (ctr==204 && aj=="" && Xml2.GetTag2(Xmldoc2,"Confirmacao",0)!="") {aj="OK"; al += xMot1(al)+"Cancelamento autorizado.";}
+      if (ctr==204 && cdr1=="" && Xml2.GetTag2(Xmldoc2,"Confirmacao",0)!="") {cdr1="OK"; msg += xMot1(msg)+"Cancelamento autorizado.";}
      }
    }
 
   }
 
-  if (cmd1.tpNF==0 && ctr==201 && aj=="103")
+  if (cmd1.tpNF==0 && ctr==201 && cdr1=="103")
   {
    ac = cmd1.mod==m58 ? "infMDFe" : "enviNFe";
-   ah = Xml2.GetAtt1(Xmldoc1,ac,"versao",0);
-   if (ah=="")
+   ver = Xml2.GetAtt1(Xmldoc1,ac,"versao",0);
+   if (ver=="")
                     {i=0; BD1.MsgBoxStop1("Versão "+ac+" não encontrada no arquivo enviado.","Envio"); stop = true; break;}
 
-   ai = Xml2.GetTag2(Xmldoc2,"nRec",-1);
-   if (ai=="")
+   nRec = Xml2.GetTag2(Xmldoc2,"nRec",-1);
+   if (nRec=="")
        {i=0; BD1.MsgBoxStop1("Recibo do lote (nRec) não encontrado no retorno.\n\nUtilize a consulta da NF para ver o resultado.","Envio"); stop = true; break;}
 
    ctr = 202; // Reenvia Consulta da Recepcao
    continue;
   }
 
-  if (cmd1.tpNF==0 && ctr==202 && aj=="105") // NF-e // Lote em Processamento
+  if (cmd1.tpNF==0 && ctr==202 && cdr1=="105") // NF-e // Lote em Processamento
   {
-   if (n<s) continue; // Repete enquanto n<s
+   if (n<nMax) continue; // Repete enquanto n<nMax
 
-   i=0; al += "\nUtilize a consulta da NF para ver o resultado.";
+   i=0; msg += "\nUtilize a consulta da NF para ver o resultado.";
   }
   else // Verificar se deve gravar o xml final
-  if (cmd1.tpNF==0 && (ctr==202 || ctr==203) && (ak=="100" || ak=="150")) // NF-e
+  if (cmd1.tpNF==0 && (ctr==202 || ctr==203) && (cdr2=="100" || cdr2=="150")) // NF-e
   {
-   am  = NameXml900(cmd1.di3,fna1);
+   pth = NameXml900(cmd1.di3,fna1);
 
    if (ctr==203 && !File.Exists(fnaux))
-   {aa = 1;}
+   {ret = 1;}
    else
-   if (ctr==203 && File.Exists(am))
-   {aa = 1;}
+   if (ctr==203 && File.Exists(pth))
+   {ret = 1;}
    else
    {
    Xmldoc1.Load(ctr==203 ? fnaux : fn12);              // Carrega XML a gravar
@@ -464,7 +464,7 @@ public struct Cmd1
    ac = cmd1.mod==m58 ? "infMDFe" : "enviNFe";         // Elemento que guarda versao
    ad = Xml2.GetAtt1(Xmldoc1,ac,"versao",0);
    if (ad=="")
-                    {i=0; al += "\nVersão "+ac+" não encontrada no arquivo enviado.";break;}
+                    {i=0; msg += "\nVersão "+ac+" não encontrada no arquivo enviado.";break;}
 
    ac = Xml2.CabXml1Utf(0); // Inicio nfeProc mdfeProc
    ac+= Xml2.CabXml2NF1(cmd1.mod==m58 ? "mdfeProc" : "nfeProc",cmd1.mod==m58 ? 1 : 0,ad);
@@ -472,106 +472,106 @@ public struct Cmd1
    ae = cmd1.mod==m58 ? "MDFe" : "NFe";                // Garantir a exatidão do hash
    ac+= ad = Xml2.GetTag1(Xmldoc1,ae,-1);
    if (ad=="")
-      {i=0; al += "\nTag "+ae+" não encontrada no arquivo enviado.";break;}
+      {i=0; msg += "\nTag "+ae+" não encontrada no arquivo enviado.";break;}
 
    ae = cmd1.mod==m58 ? "protMDFe" : "protNFe";        // Guardar resultado
    ac+= ad = Xml2.GetTag1(Xmldoc2,ae,-1);
    if (ad=="")
-      {i=0; al += "\nTag "+ae+" não encontrada no retorno.";break;}
+      {i=0; msg += "\nTag "+ae+" não encontrada no retorno.";break;}
 
    ac+= Xml2.fpXmlt2(cmd1.mod==m58 ? "mdfeProc" : "nfeProc");
-   if (BD1.SaveFileW1(am,ac)==0) {i=0; al += "\nErro ao gravar o arquivo XML final."; break;} // Grava final
+   if (BD1.SaveFileW1(pth,ac)==0) {i=0; msg += "\nErro ao gravar o arquivo XML final."; break;} // Grava final
 
-   if (ctr==202 && (cmd1.mail1!="" || cmd1.mail2==1)) al += SendNfMail(DiaL,cmd1,am);
+   if (ctr==202 && (cmd1.mail1!="" || cmd1.mail2==1)) msg += SendNfMail(DiaL,cmd1,pth);
 
-   aa = 1;
+   ret = 1;
    }
 
   }
   else
-  if (cmd1.tpNF==0 && ctr==203 && Conio.atoi(ak)>=1) // NF-e CSTAT>0
+  if (cmd1.tpNF==0 && ctr==203 && Conio.atoi(cdr2)>=1) // NF-e CSTAT>0
   {
-   if (Conio.atoi(ak)<=199) aa = 1; // Ignora NF nao autorizada
+   if (Conio.atoi(cdr2)<=199) ret = 1; // Ignora NF nao autorizada
   }
   else // NF-e
   if (cmd1.tpNF==0 && ctr==204)
   {
    Xmldoc1.Load(fn12);                                        // Carrega Evento
-   if (tpEvento(Xmldoc1,0)==0 &&  aj=="128" &&
-      (ak=="135" || ak=="136")) // Copiar se cancelamento
+   if (tpEvento(Xmldoc1,0)==0 &&  cdr1=="128" &&
+      (cdr2=="135" || cdr2=="136")) // Copiar se cancelamento
    {
     ad  = Xml2.GetAtt1(Xmldoc1,"envEvento","versao",0);
     if (ad=="")
-                    {i=0; al += "\nVersão envEvento não encontrada no arquivo enviado.";break;}
+                    {i=0; msg += "\nVersão envEvento não encontrada no arquivo enviado.";break;}
     ac  = Xml2.CabXml1Utf(0); // Inicio procEventoNFe
     ac += Xml2.CabXml2NF1("procEventoNFe",0,ad);
 
     ac+= ad = Xml2.GetTag1(Xmldoc1,"evento",-1);
     if (ad=="")
-      {i=0; al += "\nTag evento não encontrada no arquivo enviado.";break;}
+      {i=0; msg += "\nTag evento não encontrada no arquivo enviado.";break;}
 
     ac+= ad = Xml2.GetTag1(Xmldoc2,"retEvento",-1);         // Guardar resultado
     if (ad=="")
-      {i=0; al += "\nTag retEvento não encontrada no retorno.";break;}
+      {i=0; msg += "\nTag retEvento não encontrada no retorno.";break;}
 
     ac += Xml2.fpXmlt2("procEventoNFe");
-    am  = NameXml900(cmd1.di3,fna1);
-    if (BD1.SaveFileW1(am,ac)==0) {i=0; al += "\nErro ao gravar o arquivo XML final."; break;} // Grava final
+    pth = NameXml900(cmd1.di3,fna1);
+    if (BD1.SaveFileW1(pth,ac)==0) {i=0; msg += "\nErro ao gravar o arquivo XML final."; break;} // Grava final
 
-    aa = 1;
+    ret = 1;
    }
    else
-   if (tpEvento(Xmldoc1,0)==1 &&  aj=="128") // Eventos diversos 210200 210210 210220 210240
+   if (tpEvento(Xmldoc1,0)==1 &&  cdr1=="128") // Eventos diversos 210200 210210 210220 210240
    {
     for (a=-1; (ac=Xml2.GetTag2(Xmldoc2,"chNFe",++a))!="";)
     SaveTr4Evento(ac,Xml2.GetTag2(Xmldoc2,"cStat",a+1),Xml2.GetTag2(Xmldoc2,"xMotivo",a+1));
-    aa = 1;
+    ret = 1;
    }
    else
    if (tpEvento(Xmldoc1,0)==2 &&
-      (aj=="134" || aj=="135" || aj=="136"))
+      (cdr1=="134" || cdr1=="135" || cdr1=="136"))
    {
-    aa = 1;
+    ret = 1;
    }
   }
   else // NF-e
-  if (cmd1.tpNF==0 && ctr==205 && aj=="102")
+  if (cmd1.tpNF==0 && ctr==205 && cdr1=="102")
   {
-   am  = NameXml900(cmd1.di3,fna1);
+   pth = NameXml900(cmd1.di3,fna1);
 
    ac  = Xmldoc2.OuterXml; // Grava final
-   if (BD1.SaveFileW1(am,ac)==0) {i=0; al += "\nErro ao gravar o arquivo XML final."; break;}
+   if (BD1.SaveFileW1(pth,ac)==0) {i=0; msg += "\nErro ao gravar o arquivo XML final."; break;}
 
-   aa = 1;
+   ret = 1;
   }
   else // NF-e
   if (cmd1.tpNF==0 && ctr==206)
   {
-   aa = 1;
+   ret = 1;
   }
   else // NF-e
   if (cmd1.tpNF==0 && ctr==208)
   {
    ac  = Xml2.GetTag2(Xmldoc2,"ultNSU",0);
    ab  = Conio.atol(ac);
-   if (ac!="") al += "\nÚltimo NSU pesquisado: "+ab;
+   if (ac!="") msg += "\nÚltimo NSU pesquisado: "+ab;
    SaveTr4DistDFe("2",Conio.ltoa(ab),"","","ULTIMO","","NSU","");
 
    ac  = Xml2.GetTag2(Xmldoc2,"maxNSU",0);
    ab  = Conio.atol(ac);
-   if (ac!="") al += "\nMáximo NSU disponível: "+ab;
+   if (ac!="") msg += "\nMáximo NSU disponível: "+ab;
    SaveTr4DistDFe("3",Conio.ltoa(ab),"","","MAXIMO","","NSU","");
 
-   if (aj=="137" || aj=="138") // 137 Nenhum DF localizado. 138 Documento Localizado.
+   if (cdr1=="137" || cdr1=="138") // 137 Nenhum DF localizado. 138 Documento Localizado.
    {
-    aa = 1;
+    ret = 1;
    }
 
-   if (aj!="138") {} // Encerra se não foram localizados novos xml a partir do ultNSU. Senão desmembra o zip a partir do ultSNU
+   if (cdr1!="138") {} // Encerra se não foram localizados novos xml a partir do ultNSU. Senão desmembra o zip a partir do ultSNU
    else
    {
-   am = BD1.GetTmpWinDir()+"\\ElrivikDFe"; // Criar path temporaria para descompactar
-   BD1.mkdir(am);
+   pth = BD1.GetTmpWinDir()+"\\ElrivikDFe"; // Criar path temporaria para descompactar
+   BD1.mkdir(pth);
 
    for (a=0; (ac=Xml2.GetTag2(Xmldoc2,"docZip",a++))!="";)
    {
@@ -580,11 +580,11 @@ public struct Cmd1
     ab = Conio.atol(Xml2.GetAtt1(Xmldoc2,"docZip","NSU",a-1));
 
     byte[] bac = Convert.FromBase64String(ac); // Converter zip para bytes
-    ac = am+"\\"+Conio.itoa2(a)+".zip";
-    ad = am+"\\"+Conio.itoa2(a)+".xml";
+    ac = pth+"\\"+Conio.itoa2(a)+".zip";
+    ad = pth+"\\"+Conio.itoa2(a)+".xml";
     BD1.SaveFileW1(ac,Conio.bytetostr(bac)); // Grava zip no path temporario
 
-    if (BD1.ExtractZipFile(ac,ad)==0) {SaveTr4DistDFe("1","0","","","ERRO AO DESCOMPACTAR ARQUIVO","","MSG",""); aa=2;}
+    if (BD1.ExtractZipFile(ac,ad)==0) {SaveTr4DistDFe("1","0","","","ERRO AO DESCOMPACTAR ARQUIVO","","MSG",""); ret=2;}
     else
     {
     BD1.remove2(ac);
@@ -629,7 +629,7 @@ public struct Cmd1
      ac  = NameXml900(af,ac+"-DFe."+ab);
     }
 
-    if (BD1.CopyFile2(ad,ac)==0) {SaveTr4DistDFe("1","0","","","ERRO AO COPIAR ARQUIVO","","MSG",""); aa=2;}
+    if (BD1.CopyFile2(ad,ac)==0) {SaveTr4DistDFe("1","0","","","ERRO AO COPIAR ARQUIVO","","MSG",""); ret=2;}
     else
     {
      BD1.remove2(ad);
@@ -643,18 +643,18 @@ public struct Cmd1
     }
    }
 
-   BD1.deltree(am);
+   BD1.deltree(pth);
 
-   if (aa==2) {al += "\nErro ao descompactar ou copiar arquivo."; aa=1;}
+   if (ret==2) {msg += "\nErro ao descompactar ou copiar arquivo."; ret=1;}
   }
   }
   else // NFs
-  if (cmd1.tpNF==1 && (ctr==201 || ctr==203 || ctr==204) && aj=="OK")
+  if (cmd1.tpNF==1 && (ctr==201 || ctr==203 || ctr==204) && cdr1=="OK")
   {
-   am  = NameXml900(cmd1.di3,fna1);
+   pth = NameXml900(cmd1.di3,fna1);
 
-   if (ctr==203 && File.Exists(am))
-   {aa = 1;}
+   if (ctr==203 && File.Exists(pth))
+   {ret = 1;}
    else
    {
    ad = Xml2.GetTag1(Xmldoc2,ctr<=203 ? "CompNfse" : (ctr==204 ? "RetCancelamento" :
@@ -662,11 +662,11 @@ public struct Cmd1
    if (ad=="") ac = Xmldoc2.OuterXml;
    else        ac = Xml2.CabXml1Utf(Conio.DetectaUtf(ad)==2 ? 1 : 0)+ad;
 
-   if (BD1.SaveFileW1(am,ac)==0) {i=0; al += "\nErro ao gravar o arquivo XML final."; break;} // Grava final
+   if (BD1.SaveFileW1(pth,ac)==0) {i=0; msg += "\nErro ao gravar o arquivo XML final."; break;} // Grava final
 
-   if (ctr==201 && (cmd1.mail1!="" || cmd1.mail2==1)) al += SendNfMail(DiaL,cmd1,am);
+   if (ctr==201 && (cmd1.mail1!="" || cmd1.mail2==1)) msg += SendNfMail(DiaL,cmd1,pth);
 
-   aa = 1;
+   ret = 1;
    }
 
   }
@@ -680,10 +680,10 @@ public struct Cmd1
   BD1.SetStatus(DiaL,"Fim");
 
 // Bloco sempre executado
-  al += CerD.ValCert(x509c2,1)+(ctr==206 ? Mail.ProtST2() : "");
+  msg += CerD.ValCert(x509c2,1)+(ctr==206 ? Mail.ProtST2() : "");
 
-  if (aa==0) BD1.MsgBoxStop1(al,NamAct(ctr));
-        else BD1.MsgBoxInfo1(al,NamAct(ctr));
+  if (ret==0) BD1.MsgBoxStop1(msg,NamAct(ctr));
+        else BD1.MsgBoxInfo1(msg,NamAct(ctr));
   }
  }                                                      // Fim 1. try
  catch(Exception e1)
@@ -691,7 +691,7 @@ public struct Cmd1
 
  if (i==1 && !stop) BD1.remove2(fn12); // Apaga Envio (Tudo ok)
 
- return(aa);
+ return(ret);
  }
 
 ////////////////////////////////////////////////////////////////////////////////////////////////////
@@ -842,7 +842,7 @@ public struct Cmd1
 
  public string SendNfMail(DialogBox1 DiaL,Cmd1 cmd1,string fn3) // NF-e
  {
-  string a,e,i,n,s,aa,ab,ac;
+  string tag,num,emit,dest,mail,subj,body,namAt;
   string sret="";
 
   XmlDocument Xmldoc1=new XmlDocument();
@@ -850,38 +850,38 @@ public struct Cmd1
   try
   {
    Xmldoc1.Load(fn3);
-   ac = Xml2.GetTag2(Xmldoc1,cmd1.tpNF==0 ? (cmd1.mod==m58 ? "chMDFe" : "chNFe") : "Numero",0);
-   if (ac!="") ac += ".xml"; else return(sret); // OK
-   e = Xml2.GetTag2(Xmldoc1,cmd1.tpNF==0 ? (cmd1.mod==m58 ? "nMDF" : "nNF") : "Numero",0);
+   namAt = Xml2.GetTag2(Xmldoc1,cmd1.tpNF==0 ? (cmd1.mod==m58 ? "chMDFe" : "chNFe") : "Numero",0);
+   if (namAt!="") namAt += ".xml"; else return(sret); // OK
+   num = Xml2.GetTag2(Xmldoc1,cmd1.tpNF==0 ? (cmd1.mod==m58 ? "nMDF" : "nNF") : "Numero",0);
 
-   a = Xml2.GetTag1(Xmldoc1,cmd1.tpNF==0 ? "emit" : "PrestadorServico",0);
-   Xmldoc1.LoadXml(a);
-   i = Xml2.GetTag2(Xmldoc1,cmd1.tpNF==0 ? "xNome" : "RazaoSocial",0);
+   tag = Xml2.GetTag1(Xmldoc1,cmd1.tpNF==0 ? "emit" : "PrestadorServico",0);
+   Xmldoc1.LoadXml(tag);
+   emit = Xml2.GetTag2(Xmldoc1,cmd1.tpNF==0 ? "xNome" : "RazaoSocial",0);
 
-   if (cmd1.mod==m58) a = "";
-   else              {Xmldoc1.Load(fn3); a = Xml2.GetTag1(Xmldoc1,cmd1.tpNF==0 ? "dest" : "Tomador",0);}
+   if (cmd1.mod==m58) tag = "";
+   else              {Xmldoc1.Load(fn3); tag = Xml2.GetTag1(Xmldoc1,cmd1.tpNF==0 ? "dest" : "Tomador",0);}
 
-   if (a == "") n="";
-   else        {Xmldoc1.LoadXml(a); n = Xml2.GetTag2(Xmldoc1,cmd1.tpNF==0 ? "xNome" : "RazaoSocial",0);}
+   if (tag == "") dest="";
+   else        {Xmldoc1.LoadXml(tag); dest = Xml2.GetTag2(Xmldoc1,cmd1.tpNF==0 ? "xNome" : "RazaoSocial",0);}
 
-   if (a == "") s = "";
-   else        {s = Xml2.GetTag2(Xmldoc1,cmd1.tpNF==0 ? "email" : "Email",0);}
+   if (tag == "") mail = "";
+   else        {mail = Xml2.GetTag2(Xmldoc1,cmd1.tpNF==0 ? "email" : "Email",0);}
 
-   aa = (cmd1.mod==m58 ? "MDF " : "NF ")+e;
-   ab = "Segue o arquivo XML "+(cmd1.mod==m58 ? "do MDF " : "da NF ")+
-        e+
-        ".\n\nEmitente: "+i+(n=="" ? "" : "\nDestinatário: "+n);
+   subj = (cmd1.mod==m58 ? "MDF " : "NF ")+num;
+   body = "Segue o arquivo XML "+(cmd1.mod==m58 ? "do MDF " : "da NF ")+
+        num+
+        ".\n\nEmitente: "+emit+(dest=="" ? "" : "\nDestinatário: "+dest);
 
    if (cmd1.mail1!="")
    {
     BD1.SetStatus(DiaL,"Enviando e-mail");
-    if (Mail.SendMail(1,cmd1.mail1,aa,ab,fn3,ac)==0) sret = sret+"\nErro ao enviar e-mail para "+cmd1.mail1;
+    if (Mail.SendMail(1,cmd1.mail1,subj,body,fn3,namAt)==0) sret = sret+"\nErro ao enviar e-mail para "+cmd1.mail1;
    }
 
-   if (cmd1.mail2==1 && s!="")
+   if (cmd1.mail2==1 && mail!="")
    {
     BD1.SetStatus(DiaL,"Enviando e-mail");
-    if (Mail.SendMail(1,s,aa,ab,fn3,ac)==0) sret = sret+"\nErro ao enviar e-mail para "+s;
+    if (Mail.SendMail(1,mail,subj,body,fn3,namAt)==0) sret = sret+"\nErro ao enviar e-mail para "+mail;
    }
 
   }
@@ -901,7 +901,7 @@ public struct Cmd1
   int aa = 0;
 
   string ab = "";
-  string ac,ad;
+  string muf,ad;
 
   XmlNode Xmlnode1;
 
@@ -916,22 +916,22 @@ public struct Cmd1
     s  = TpEmi9(cmd1.tpEmis);
     n  = ctr==204 && tpEvento(Xmldoc1,0)==1 ? 214 : ctr;    // Evento Reg/Cfs
     a  = cmd1.mod==m58 ? 1 : 0;
-    if      (cmd1.mod==m58)                ac = "SVRS0"+cmd1.mod;
-    else if (n==214 || ctr==208)           ac = "AN00000";
+    if      (cmd1.mod==m58)                muf = "SVRS0"+cmd1.mod;
+    else if (n==214 || ctr==208)           muf = "AN00000";
     else if (s==1)
-                     {ac      = cmd1.sUF+"000"+cmd1.mod; e = 1;}
-    else if (s==6)                          ac = "SVCAN"+cmd1.mod;
-    else                                    ac = "SVCRS"+cmd1.mod;
+                     {muf     = cmd1.sUF+"000"+cmd1.mod; e = 1;}
+    else if (s==6)                          muf = "SVCAN"+cmd1.mod;
+    else                                    muf = "SVCRS"+cmd1.mod;
    }
    else
    {
     i = 201;                               // NFs
     s = cmd1.tpEmis;
     n = ctr;
-    ac= cmd1.cMun;
+    muf= cmd1.cMun;
    }
 
-   ad = BD1.FindUrlWebServ(i,ac,cmd1.verW,s,cmd1.tpAmb,e);
+   ad = BD1.FindUrlWebServ(i,muf,cmd1.verW,s,cmd1.tpAmb,e);
    if (ad=="" && cmd1.tpNF==0)
    {
     BD1.MsgBoxStop1("Endereço web service não encontrado para:\n\nUF "+cmd1.sUF+", mod "+cmd1.mod+", tpEmis "+cmd1.tpEmis+", tpAmb "+cmd1.tpAmb+", versão "+cmd1.verW+" e ação "+i+".",NamAct(ctr));
