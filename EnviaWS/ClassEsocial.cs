@@ -10,8 +10,8 @@ public class ClassEsocial
    {
       int ctr, k, cpr1;
       int n1 = 0, ok1 = 0, ok2 = 0;
-      string s1, ctpamb, rtr, tpi, nri, id1, pth1;
-      string cx1, tx1, tx2, fn2;
+      string s1, ctpamb, recLot, tpi, nri, id1, pth1;
+      string xNam, xSer, xPin, fn2;
       string nl1;
       System.IO.StreamReader sR;
       System.IO.DirectoryInfo dIr1;
@@ -39,13 +39,13 @@ public class ClassEsocial
             return ok1;
          }
 
-         cx1 = Conio.GetCmdItem1("CertN");
-         tx1 = Conio.GetCmdItem1("CertS");
-         tx2 = Conio.GetCmdItem1("CertP");
+         xNam = Conio.GetCmdItem1("CertN");
+         xSer = Conio.GetCmdItem1("CertS");
+         xPin = Conio.GetCmdItem1("CertP");
          if((s1 = Conio.GetCmdItem1("Prot")) != "") Mail.ProtST1(s1);
 
          BD1.SetStatus(DiaL, "Selecionando certificado");
-         x509c2 = CerD.SelCert1(cx1,tx1,1);
+         x509c2 = CerD.SelCert1(xNam,xSer,1);
          BD1.remove2(BD1.NameTr4());
          BD1.remove2(BD1.NameTr9());
 
@@ -61,20 +61,20 @@ public class ClassEsocial
                   BD1.SetStatus(DiaL, "Assinando");
                   if(ctr == 301)
                   {
-                     if(CerD.SignFileXml(DiaL, fn2, fn2, x509c2, tx2, 256, 1, "eSocial", 1, "eSocial", 1, "", "", 0, 99) == 0)
+                     if(CerD.SignFileXml(DiaL, fn2, fn2, x509c2, xPin, 256, 1, "eSocial", 1, "eSocial", 1, "", "", 0, 99) == 0)
                      {
                         ok2 = 1;
                      }
                   }
                   else
                   {
-                     if(CerD.SignFileXml(DiaL, fn2, fn2, x509c2, tx2, 256, 1, "Reinf", 1, "Reinf", 1, "evento", "id", 0, 199) == 0)
+                     if(CerD.SignFileXml(DiaL, fn2, fn2, x509c2, xPin, 256, 1, "Reinf", 1, "Reinf", 1, "evento", "id", 0, 199) == 0)
                      {
                         ok2 = 1;
                      }
                   }
                }
-               else CerD.SetPassCert(x509c2, tx2);
+               else CerD.SetPassCert(x509c2, xPin);
 
                if(ok2 == 0)
                {
@@ -98,17 +98,17 @@ public class ClassEsocial
                   nl1 = Conio.Substring2(s1,  0, 10).TrimEnd();
                   tpi = Conio.Substring2(s1, 10,  1).TrimEnd();
                   nri = Conio.Substring2(s1, 11, 15).TrimEnd();
-                  rtr = Conio.Substring2(s1, 26, 40).TrimEnd();
+                  recLot = Conio.Substring2(s1, 26, 40).TrimEnd();
                   if(ctr <= 309)
                   {
-                     fn2=Xml2.CabXml1Utf(0)+Xml2.CabXml2Es3("v1_0_0")+Xml2.fpXmlt1("consultaLoteEventos")+Xml2.fpXmlsa("protocoloEnvio",rtr)+Xml2.fpXmlt2("consultaLoteEventos")+Xml2.fpXmlt2("eSocial");
+                     fn2=Xml2.CabXml1Utf(0)+Xml2.CabXml2Es3("v1_0_0")+Xml2.fpXmlt1("consultaLoteEventos")+Xml2.fpXmlsa("protocoloEnvio",recLot)+Xml2.fpXmlt2("consultaLoteEventos")+Xml2.fpXmlt2("eSocial");
                   }
                   else //Reinf
                   {
-                     fn2=Xml2.CabXml1Utf(0)+Xml2.fpXmlt1("Reinf")+Xml2.fpXmlsa("tpInsc",tpi)+Xml2.fpXmlsa("nrInsc",nri)+Xml2.fpXmlsa("nrProtEntr",rtr)+Xml2.fpXmlt2("Reinf");
+                     fn2=Xml2.CabXml1Utf(0)+Xml2.fpXmlt1("Reinf")+Xml2.fpXmlsa("tpInsc",tpi)+Xml2.fpXmlsa("nrInsc",nri)+Xml2.fpXmlsa("nrProtEntr",recLot)+Xml2.fpXmlt2("Reinf");
                   }
 
-                  if(EnviaEsoc1(DiaL, cpr1, ++k, ctpamb, x509c2, fn2, nl1, rtr) == 0)
+                  if(EnviaEsoc1(DiaL, cpr1, ++k, ctpamb, x509c2, fn2, nl1, recLot) == 0)
                   {
                      ok2 = 1;
                      break;
@@ -341,7 +341,7 @@ public class ClassEsocial
    {
       int etr = 0;
       string s1="", tpi="", nri="", rec="", versao="1.00";
-      string urI1;
+      string url;
       byte tpi_int = 0;
       System.Xml.XmlNode XmlN1;
 
@@ -352,7 +352,7 @@ public class ClassEsocial
 
       try
       {
-         if((urI1 = BD1.FindUrlWebServ(ctr, "0000000", versao, 1, tpAmb, 0)) == "")
+         if((url = BD1.FindUrlWebServ(ctr, "0000000", versao, 1, tpAmb, 0)) == "")
          {
             BD1.MsgBoxStop1("Endereço web service não encontrado para:\n\ntpAmb "+tpAmb+", ação "+ctr+" e versão "+versao+".",NamAct(ctr));
             return "";
@@ -371,7 +371,7 @@ public class ClassEsocial
              try
              {
                  EndPoint1 = new eSo1v110.ServicoEnviarLoteEventos();
-                 EndPoint1.Url = urI1;
+                 EndPoint1.Url = url;
                  EndPoint1.ClientCertificates.Add(x509c2);
                  XmlN1 = EndPoint1.EnviarLoteEventos(Xmldoc1.DocumentElement);
                  s1 = XmlN1.OuterXml;
@@ -388,7 +388,7 @@ public class ClassEsocial
              try
              {
                  EndPoint2 = new eSo2v110.ServicoConsultarLoteEventos();
-                 EndPoint2.Url = urI1;
+                 EndPoint2.Url = url;
                  EndPoint2.ClientCertificates.Add(x509c2);
                  XmlN1 = EndPoint2.ConsultarLoteEventos(Xmldoc1.DocumentElement);
                  s1 = XmlN1.OuterXml;
@@ -405,7 +405,7 @@ public class ClassEsocial
              try
              {
                  EndPoint3 = new Rei1v132.RecepcaoLoteReinf();
-                 EndPoint3.Url = urI1;
+                 EndPoint3.Url = url;
                  EndPoint3.ClientCertificates.Add(x509c2);
                  XmlN1 = EndPoint3.ReceberLoteEventos(Xmldoc1.DocumentElement);
                  s1 = XmlN1.OuterXml;
@@ -422,7 +422,7 @@ public class ClassEsocial
              try
              {
                  EndPoint4 = new Rei2v13b.ConsultasReinf();
-                 EndPoint4.Url = urI1;
+                 EndPoint4.Url = url;
                  EndPoint4.ClientCertificates.Add(x509c2);
                  XmlN1 = EndPoint4.ConsultaResultadoFechamento2099(tpi_int, nri, rec);
                  s1 = XmlN1.OuterXml;
@@ -438,7 +438,7 @@ public class ClassEsocial
 
          if(etr == 1)
          {
-            BD1.MsgBoxStop1("Erro na conexão.\n"+s1+CerD.ValCert(x509c2,1)+"\n\n"+"URL:"+urI1,NamAct(ctr)+" (Catch)");
+            BD1.MsgBoxStop1("Erro na conexão.\n"+s1+CerD.ValCert(x509c2,1)+"\n\n"+"URL:"+url,NamAct(ctr)+" (Catch)");
          }
          else if(etr == 2)
             BD1.MsgBoxStop1("A ação "+ctr+" não está programada.",NamAct(ctr));
