@@ -98,7 +98,7 @@ public class ClassElrivik
     public int AreaClient()
     {
         int Ret = 0;
-        string Door = "aClient1";
+        string Pass = "aClient1";
         string UCode,LayOut,FaLoc,FaInter1,XmlSource,Corp;
         string Msg = "";
         System.Xml.XmlNode Xsource;
@@ -124,7 +124,7 @@ public class ClassElrivik
 
                             XmlSource = BD1.ReadFile1(FaLoc);
 
-                            Xsource = ElrivikEsend.AreaClient1(LayOut,Door, UCode, Corp, FaInter1, XmlSource);
+                            Xsource = ElrivikEsend.AreaClient1(LayOut,Pass, UCode, Corp, FaInter1, XmlSource);
 
                             XmlSource = Xsource.OuterXml;
                             Xdoc.LoadXml(XmlSource);

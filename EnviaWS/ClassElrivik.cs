@@ -63,8 +63,8 @@ public class ClassElrivik
     {
         int  e = 0;
         string s, s0;
-        string s1 = "aClient1";
-        string s2, s3, s4, s5;
+        string Pass = "aClient1";
+        string Code, Corp, Fna1, Fna2;
         string msg = "";
         XmlNode resp;
         XmlDocument doc = new XmlDocument();
@@ -72,14 +72,14 @@ public class ClassElrivik
 
         try {
             if ((s  = Conio.GetCmdItem1 ("Layout")) == "") { msg = "Layout não informado."; goto L0; }
-            if ((s2 = Conio.GetCmdItem1 ("Code")) == "") { msg = "Código do usuário não informado."; goto L0; }
-            s3 = Conio.GetCmdItem1 ("Corp");
-            if ((s4 = Conio.GetCmdItem1 ("Fna1")) == "") { msg = "Arquivo local não informado."; goto L0; }
-            if ((s5 = Conio.GetCmdItem1 ("Fna2")) == "") { msg = "Arquivo internet não informado."; goto L0; }
+            if ((Code = Conio.GetCmdItem1 ("Code")) == "") { msg = "Código do usuário não informado."; goto L0; }
+            Corp = Conio.GetCmdItem1 ("Corp");
+            if ((Fna1 = Conio.GetCmdItem1 ("Fna1")) == "") { msg = "Arquivo local não informado."; goto L0; }
+            if ((Fna2 = Conio.GetCmdItem1 ("Fna2")) == "") { msg = "Arquivo internet não informado."; goto L0; }
             w = new Elrivik100.AreaClientA();
             w.Timeout = 15000;
-            s0 = BD1.ReadFile1 (s4);
-            resp = w.AreaClient1 (s, s1, s2, s3, s5, s0);
+            s0 = BD1.ReadFile1 (Fna1);
+            resp = w.AreaClient1 (s, Pass, Code, Corp, Fna2, s0);
             s0 = resp.OuterXml;
             doc.LoadXml (s0);
             if (Xml2.GetTag2 (doc, "Ret", 0) == "1") e = 1;
