@@ -27,11 +27,11 @@ using NFs1Go202P;
 
 public class ClassNFe /////////////////////////////////////////////////////////////////////////////
 {
- private ClassConio  Conio   = new ClassConio();  // BD1,Conio
- private ClassBD1    BD1     = new ClassBD1();    // BD1,BD1
- private ClassCertDig CerD   = new ClassCertDig();// BD1,CerD
- private ClassXml    Xml2    = new ClassXml();    // BD1,Xml2
- private ClassMail   Mail    = new ClassMail();   // BD1,Mail
+ private ClassConio  Conio   = new ClassConio();
+ private ClassBD1    BD1     = new ClassBD1();
+ private ClassCertDig CerD   = new ClassCertDig();
+ private ClassXml    Xml2    = new ClassXml();
+ private ClassMail   Mail    = new ClassMail();
 
  ////////////////////////////////////////////////////////////////////////////////////////////////
 
@@ -776,7 +776,7 @@ public struct Cmd1
   return dir+"\\"+s+".xml";
  }
 
- public string NameXmlDi4(string di3,string dir,System.Xml.XmlDocument Xmldoc1,string tag)  // NF-e NameXml900
+ public string NameXmlDi4(string di3,string dir,System.Xml.XmlDocument Xmldoc1,string tag)  // NF-e
  {
   string a,e;
 
