@@ -901,7 +901,7 @@ public struct Cmd1
   int aa = 0;
 
   string ab = "";
-  string muf,ad;
+  string muf,url;
 
   XmlNode Xmlnode1;
 
@@ -931,14 +931,14 @@ public struct Cmd1
     muf= cmd1.cMun;
    }
 
-   ad = BD1.FindUrlWebServ(i,muf,cmd1.verW,s,cmd1.tpAmb,e);
-   if (ad=="" && cmd1.tpNF==0)
+   url = BD1.FindUrlWebServ(i,muf,cmd1.verW,s,cmd1.tpAmb,e);
+   if (url=="" && cmd1.tpNF==0)
    {
     BD1.MsgBoxStop1("Endereço web service não encontrado para:\n\nUF "+cmd1.sUF+", mod "+cmd1.mod+", tpEmis "+cmd1.tpEmis+", tpAmb "+cmd1.tpAmb+", versão "+cmd1.verW+" e ação "+i+".",NamAct(ctr));
     aa = 1;
    }
    else
-   if (ad=="" && cmd1.tpNF==1)
+   if (url=="" && cmd1.tpNF==1)
    {
     BD1.MsgBoxStop1("Endereço web service não encontrado para:\n\ncMun "+cmd1.cMun+", tpAmb "+cmd1.tpAmb+", versão "+cmd1.verW+" e ação "+i+".",NamAct(ctr));
     aa = 1;
@@ -949,7 +949,7 @@ public struct Cmd1
    {
     try
     {NFe1SP400P.NFeAutorizacao4               Auto1 = new NFe1SP400P.NFeAutorizacao4();              // NFeAutorizacao4.cs
-     Auto1.Url = ad;
+     Auto1.Url = url;
      Auto1.ClientCertificates.Add(x509c2);
      Xmlnode1 = Auto1.nfeAutorizacaoLote(Xmldoc1.DocumentElement);
      ab = Xmlnode1.OuterXml;}
@@ -960,7 +960,7 @@ public struct Cmd1
    {
     try
     {NFe2SP400P.NFeRetAutorizacao4            Ret1 = new NFe2SP400P.NFeRetAutorizacao4();            // NFeRetAutorizacao4.cs
-     Ret1.Url = ad;
+     Ret1.Url = url;
      Ret1.ClientCertificates.Add(x509c2);
      Xmlnode1 = Ret1.nfeRetAutorizacaoLote(Xmldoc1.DocumentElement);
      ab = Xmlnode1.OuterXml;}
@@ -971,7 +971,7 @@ public struct Cmd1
    {
     try
     {NFe3SP400P.NFeConsultaProtocolo4         Prot1 = new NFe3SP400P.NFeConsultaProtocolo4();        // NFeConsultaProtocolo4.cs
-     Prot1.Url = ad;
+     Prot1.Url = url;
      Prot1.ClientCertificates.Add(x509c2);
      Xmlnode1 = Prot1.nfeConsultaNF(Xmldoc1.DocumentElement);
      ab = Xmlnode1.OuterXml;}
@@ -982,7 +982,7 @@ public struct Cmd1
    {
     try
     {NFe4SP400P.NFeRecepcaoEvento4            Evento1 = new NFe4SP400P.NFeRecepcaoEvento4();         // NFeRecepcaoEvento4.cs
-     Evento1.Url = ad;
+     Evento1.Url = url;
      Evento1.ClientCertificates.Add(x509c2);
      Xmlnode1 = Evento1.nfeRecepcaoEvento(Xmldoc1.DocumentElement);
      ab = Xmlnode1.OuterXml;}
@@ -993,7 +993,7 @@ public struct Cmd1
    {
     try
     {NFe4AN400P.NFeRecepcaoEvento4            Evento1 = new NFe4AN400P.NFeRecepcaoEvento4();         // NFeRecepcaoEvento4.cs
-     Evento1.Url = ad;
+     Evento1.Url = url;
      Evento1.ClientCertificates.Add(x509c2);
      Xmlnode1 = Evento1.nfeRecepcaoEventoNF(Xmldoc1.DocumentElement);
      ab = Xmlnode1.OuterXml;}
@@ -1004,7 +1004,7 @@ public struct Cmd1
    {
     try
     {NFe5SP400P.NFeInutilizacao4              Inut1 = new NFe5SP400P.NFeInutilizacao4();             // NFeInutilizacao4.cs
-     Inut1.Url = ad;
+     Inut1.Url = url;
      Inut1.ClientCertificates.Add(x509c2);
      Xmlnode1 = Inut1.nfeInutilizacaoNF(Xmldoc1.DocumentElement);
      ab = Xmlnode1.OuterXml;}
@@ -1015,7 +1015,7 @@ public struct Cmd1
    {
     try
     {NFe6SP400P.NFeStatusServico4             Stat1 = new NFe6SP400P.NFeStatusServico4();            // NFeStatusServico4.cs
-     Stat1.Url = ad;
+     Stat1.Url = url;
      Stat1.ClientCertificates.Add(x509c2);
      Xmlnode1 = Stat1.nfeStatusServicoNF(Xmldoc1.DocumentElement);
      ab = Xmlnode1.OuterXml;}
@@ -1026,7 +1026,7 @@ public struct Cmd1
    {
     try
     {NFe8AN100P.NFeDistribuicaoDFe            Dist1 = new NFe8AN100P.NFeDistribuicaoDFe();           // NFeDistribuicaoDFe.cs
-     Dist1.Url = ad;
+     Dist1.Url = url;
      Dist1.ClientCertificates.Add(x509c2);
      Xmlnode1 = Dist1.nfeDistDFeInteresse(Xmldoc1.DocumentElement);
      ab = Xmlnode1.OuterXml;}
@@ -1037,7 +1037,7 @@ public struct Cmd1
    {
     try
     {MDFe1SVRS300P.MDFeRecepcaoSinc           Auto1 = new MDFe1SVRS300P.MDFeRecepcaoSinc();          // MDFeRecepcaoSinc.cs
-     Auto1.Url = ad;
+     Auto1.Url = url;
      Auto1.ClientCertificates.Add(x509c2);
      Xmlnode1 = Auto1.mdfeRecepcao(BD1.CompactZipStr64(Xmldoc1.OuterXml));
      ab = Xmlnode1.OuterXml;}
@@ -1052,7 +1052,7 @@ public struct Cmd1
      Stat2.cUF                                = cmd1.cUF;
      Stat2.versaoDados                        = cmd1.verW;
      Cons1.mdfeCabecMsgValue                  = Stat2;
-     Cons1.Url = ad;
+     Cons1.Url = url;
      Cons1.ClientCertificates.Add(x509c2);
      Xmlnode1 = Cons1.mdfeConsultaMDF(Xmldoc1.DocumentElement);
      ab = Xmlnode1.OuterXml;}
@@ -1067,7 +1067,7 @@ public struct Cmd1
      Stat2.cUF                                = cmd1.cUF;
      Stat2.versaoDados                        = cmd1.verW;
      Event1.mdfeCabecMsgValue                 = Stat2;
-     Event1.Url = ad;
+     Event1.Url = url;
      Event1.ClientCertificates.Add(x509c2);
      Xmlnode1 = Event1.mdfeRecepcaoEvento(Xmldoc1.DocumentElement);
      ab = Xmlnode1.OuterXml;}
@@ -1082,7 +1082,7 @@ public struct Cmd1
      Stat2.cUF                                = cmd1.cUF;
      Stat2.versaoDados                        = cmd1.verW;
      Stat1.mdfeCabecMsgValue                  = Stat2;
-     Stat1.Url = ad;
+     Stat1.Url = url;
      Stat1.ClientCertificates.Add(x509c2);
      Xmlnode1 = Stat1.mdfeStatusServicoMDF(Xmldoc1.DocumentElement);
      ab = Xmlnode1.OuterXml;}
@@ -1097,7 +1097,7 @@ public struct Cmd1
      Cabec.versao                             = cmd1.verW;
      Cabec.versaoDados                        = cmd1.verW;
      Geracao.cabecalho                        = Cabec;
-     Geracao.Url = ad;
+     Geracao.Url = url;
      Geracao.ClientCertificates.Add(x509c2);
      ab = Geracao.EnviarLoteRpsSincrono(Xmldoc1.OuterXml);}
     catch(Exception e1) {aa = 1; ab = e1.Message;}
@@ -1111,7 +1111,7 @@ public struct Cmd1
      Cabec.versao                             = cmd1.verW;
      Cabec.versaoDados                        = cmd1.verW;
      Geracao.cabecalho                        = Cabec;
-     Geracao.Url = ad;
+     Geracao.Url = url;
      Geracao.ClientCertificates.Add(x509c2);
      ab = Geracao.ConsultarNfsePorRps(Xmldoc1.OuterXml);}
     catch(Exception e1) {aa = 1; ab = e1.Message;}
@@ -1125,7 +1125,7 @@ public struct Cmd1
      Cabec.versao                             = cmd1.verW;
      Cabec.versaoDados                        = cmd1.verW;
      Geracao.cabecalho                        = Cabec;
-     Geracao.Url = ad;
+     Geracao.Url = url;
      Geracao.ClientCertificates.Add(x509c2);
      ab = Geracao.CancelarNfse(Xmldoc1.OuterXml);}
     catch(Exception e1) {aa = 1; ab = e1.Message;}
@@ -1134,7 +1134,7 @@ public struct Cmd1
 
    if (aa==1) {BD1.MsgBoxStop1("Erro na conexão.\n"+ab+CerD.ValCert(x509c2,1)+
              (ctr==206 ? Mail.ProtST2() : "")+
-              "\n\nURL:"+ad,NamAct(ctr)+" (Catch)");}  
+              "\n\nURL:"+url,NamAct(ctr)+" (Catch)");}  
    else
    if (aa==2) {BD1.MsgBoxStop1("A ação "+ctr+" não está programada.",NamAct(ctr));}  
    }
